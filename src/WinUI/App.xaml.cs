@@ -1,0 +1,17 @@
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Dispatching;
+
+namespace LantaVia.WinUI;
+
+public partial class App
+{
+	public App()
+	{
+		InitializeComponent();
+	}
+
+	/// <summary>
+	/// Hands startup to the shared MAUI builder so Windows uses the same service setup.
+	/// </summary>
+	protected override Microsoft.Maui.Hosting.MauiApp CreateMauiApp() => MauiProgram.CreateMauiApp();
+}
