@@ -22,7 +22,7 @@ public partial class AppShell : Shell
     private ISmallDataStorage smallStore;
     private LogFileCompressor logFileCompressor;
     private IUserInfoContainer userInfoContainer;
-    private PleaseWaitDialog pleaseWaitDialog;
+    private LoadingPopup pleaseWaitDialog;
 
 
 
@@ -44,7 +44,7 @@ public partial class AppShell : Shell
         this.userLogApiService = userLogApiService;
         this.userInfoContainer = userInfoContainer;
         BindingContext = viewModel;
-        pleaseWaitDialog = new PleaseWaitDialog();
+        pleaseWaitDialog = new LoadingPopup();
     }
 
     public async void OnNavigationItemClicked(object serder, EventArgs e)

@@ -254,7 +254,9 @@ public static class MauiProgram
         // Maps the custom web view control to its own handler so the platform-specific
         // implementation is used instead of the default.
         builder.ConfigureMauiHandlers((handlers) => {
+#if WINDOWS
             handlers.AddHandler<CustomViews.CustomWebview, CustomViews.CustomWebViewHandler>();
+#endif
         });
 
         return builder.Build();

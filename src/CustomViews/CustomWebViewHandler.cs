@@ -1,3 +1,4 @@
+#if WINDOWS
 using Microsoft.Maui.Handlers;
 using Microsoft.UI.Xaml;
 using Microsoft.Web.WebView2.Core;
@@ -148,3 +149,4 @@ public class CustomWebViewHandler : WebViewHandler
             && request.AbsolutePath.StartsWith(target.AbsolutePath, StringComparison.OrdinalIgnoreCase);
     }
 }
+#endif

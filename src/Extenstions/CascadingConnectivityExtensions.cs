@@ -579,3 +579,12 @@ internal class TestResult
     public bool Success { get; set; }
     public string Message { get; set; } = string.Empty;
 }
+
+/// <summary>
+/// Failed comes first, so a result that never reached SetSuccess reads as not connected.
+/// </summary>
+public enum ConnectivityStatus
+{
+    Failed,
+    Success,
+}

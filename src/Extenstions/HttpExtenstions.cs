@@ -2,7 +2,6 @@ using System.Net;
 using System.Net.NetworkInformation;
 using Sentry.Extensibility;
 using LantaVia.ApiService;
-using LantaVia.ApiService.Interfaces;
 using LantaVia.ApiService.NetworkModels;
 using LantaVia.Factory;
 using LantaVia.Storage;

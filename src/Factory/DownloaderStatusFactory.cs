@@ -1,4 +1,3 @@
-using LantaVia.Resources.Localization;
 using LantaVia.Views.CorePages.CourseDetails;
 
 namespace LantaVia.Factory

@@ -1,7 +1,5 @@
 using System;
-using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Core;
-using CommunityToolkit.Maui.Extensions;
 using CommunityToolkit.Mvvm.Messaging;
 using Downloader;
 using Microsoft.Maui.ApplicationModel;

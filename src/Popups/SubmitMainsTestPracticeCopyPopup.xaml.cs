@@ -6,7 +6,6 @@ using FFImageLoading;
 using System.IO;
 using WindowsAPICodePack.Dialogs;
 using Serilog;
-using LantaVia.Helpers;
 
 namespace LantaVia.Popups;
 

@@ -2,7 +2,6 @@ using System;
 using LantaVia.ApiService.NetworkModels;
 using LantaVia.Converters;
 using LantaVia.CustomViews;
-using LantaVia.Implementations;
 
 namespace LantaVia.Templates;
 

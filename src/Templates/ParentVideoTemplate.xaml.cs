@@ -1,8 +1,6 @@
 using Microsoft.Maui.Storage;
 using System;
-using LantaVia.ApiClient;
 using LantaVia.ApiService.NetworkModels;
-using LantaVia.Handler;
 using LantaVia.Views.CorePages;
 
 namespace LantaVia.Templates;

@@ -1,7 +1,5 @@
 using CommunityToolkit.Mvvm.Input;
-using Syncfusion.Maui.Toolkit.NumericUpDown;
 using LantaVia.ApiService.NetworkModels;
-using LantaVia.Downloading;
 using Sentry;
 
 namespace LantaVia.Templates

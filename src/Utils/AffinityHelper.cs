@@ -1,4 +1,3 @@
-using Windows.Win32;
 using WinRT.Interop;
 using Microsoft.UI.Xaml;
 using System.Runtime.InteropServices;
@@ -38,4 +37,11 @@ public static class AffinityHelper
         var hwnd = WindowNative.GetWindowHandle(window);
         return hwnd;
     }
+}
+
+public enum DisplayAffinityType
+{
+    None,
+    Monitor,
+    ExcludeFromCapture,
 }

@@ -3,11 +3,11 @@ using System.Security.Permissions;
 using CommunityToolkit.Mvvm.Input;
 using System.Security.Policy;
 using LantaVia.Utils;
+using LantaVia.Constants;
 #pragma warning disable
 #if WINDOWS
 using WinRT.Interop;
 using Microsoft.UI.Windowing;
-using Microsoft.Graphics.Canvas;
 using System;
 using System.Linq;
 using Windows.Graphics.Capture;
@@ -17,13 +17,9 @@ using Windows.UI.Input.Preview.Injection;
 using Windows.UI.ViewManagement;
 using Windows.UI.WindowManagement;
 using LantaVia.Constants;
-using LantaVia.Resources.LanguageResource;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.Extensions.DependencyInjection;
 using LantaVia.Storage.Db;
-using LantaVia.Factory.DownloadRequest;
-using LantaVia.Services.AnalyticsService;
-using LantaVia.Factory.ProgressTrackerFactory;
 #endif
 
 namespace LantaVia.Utils;

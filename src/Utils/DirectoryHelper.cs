@@ -1,11 +1,8 @@
 using System;
 using System.IO;
 using LantaVia.Constants;
-using LantaVia.Factory.DownloadRequest;
 using LantaVia.Storage;
 using LantaVia.Storage.Db;
-using LantaVia.Factory.MediaFactory;
-using LantaVia.Factory.ProgressTrackerFactory;
 using LantaVia.Factory;
 using Microsoft.Extensions.DependencyInjection;
 #pragma warning disable
@@ -51,8 +48,6 @@ using WinRT.Interop;
 
 
 using LantaVia.Storage;
-using LantaVia.Services;
-using LantaVia.Logs;
 #endif
 
 namespace LantaVia.Utils;

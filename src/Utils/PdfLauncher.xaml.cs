@@ -736,7 +736,7 @@ public class PdfLauncher
     {
         using (var imageStream = new MemoryStream())
         {
-            bmp.Save(imageStream, ImageFormat.Png);
+            bmp.Save(imageStream, System.Drawing.Imaging.ImageFormat.Png);
             var xImage = PdfSharp.Drawing.XImage.FromStream(imageStream);
 
             // Create a new page with original dimensions

@@ -2,7 +2,6 @@ using System.Diagnostics;
 using Downloader;
 using Microsoft.Extensions.Logging;
 using Microsoft.Maui.Storage;
-using Syncfusion.Maui.Toolkit.Popup;
 using LantaVia.Extenstions;
 using LantaVia.Storage;
 using LantaVia.ViewModels.FunctionalityInterfaces;

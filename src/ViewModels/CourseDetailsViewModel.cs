@@ -11,7 +11,6 @@ using LantaVia.ApiService.NetworkServices;
 using LantaVia.DownloadingSytem;
 using LantaVia.Extenstions;
 using LantaVia.Factory;
-using LantaVia.Services;
 using LantaVia.Storage;
 using LantaVia.Storage.Db;
 using LantaVia.ViewModels.FunctionalityInterfaces;
@@ -20,13 +19,8 @@ using LantaVia.Utils;
 using System.Collections.ObjectModel;
 using LantaVia.Storage.OnlyDbModels;
 #if ANDROID
-using LantaVia.Platforms.Android.MakePdfEncrypted;
-using LantaVia.Platforms.Android.Utilities;
 #endif
 #if WINDOWS
-using LantaVia.Platforms.Windows.WindowEvetns;
-using LantaVia.Platforms.Windows.Utilities;
-using LantaVia.Platforms.WindowsFolderSetUp;
 #endif
 using LantaVia.Utils;
 using Microsoft.Extensions.Logging;

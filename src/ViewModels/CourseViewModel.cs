@@ -3,7 +3,10 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using LantaVia.ApiService.NetworkModels;
 using LantaVia.ApiService.NetworkServices;
 using LantaVia.Extenstions;
+using LantaVia.Storage;
+using LantaVia.Utils;
 using LantaVia.ViewModels.FunctionalityInterfaces;
+using Microsoft.Extensions.Logging;
 
 namespace LantaVia.ViewModels;
 
@@ -13,6 +16,11 @@ public partial class CourseViewModel : ObservableObject, IAnomalyReporter
     private readonly CourseApiService _apicall;
     private readonly UserLogApiService _loggerCall;
     private readonly LoginAndAuthService _loginService;
+    private readonly ISmallDataStorage _storage;
+    private readonly IUserInfoContainer _infoContainer;
+    private readonly ServerLogger _serverLogger;
+    private readonly UniqueIdHelper _uniqueIdHelper;
+    private readonly ILogger<CourseViewModel> _logger;
 
     // LOGICAL ORDER
     [ObservableProperty] 
@@ -37,11 +45,17 @@ public partial class CourseViewModel : ObservableObject, IAnomalyReporter
     
     
     public CourseViewModel(CourseApiService service, UserLogApiService loggerService,
-        LoginAndAuthService loginService)
+        LoginAndAuthService loginService, ISmallDataStorage storage, IUserInfoContainer infoContainer,
+        ServerLogger serverLogger, UniqueIdHelper uniqueIdHelper, ILogger<CourseViewModel> logger)
     {
         _apicall = service;
         _loggerCall = loggerService;
         _loginService = loginService;
+        _storage = storage;
+        _infoContainer = infoContainer;
+        _serverLogger = serverLogger;
+        _uniqueIdHelper = uniqueIdHelper;
+        _logger = logger;
         courseListItems = new CoursesList();
         liveClassListItems = [];
         liveClassOriginalList = [];
@@ -49,6 +63,29 @@ public partial class CourseViewModel : ObservableObject, IAnomalyReporter
         // The page starts in Loading until GetCoursesList finishes.
         pageLoadingStatus = Status.Loading.ToString();
         courseSearch = "";
+    }
+
+    /// <summary>Opens a course tile's course page.</summary>
+    [RelayCommand]
+    public async Task OpenCourseFromCourseTab(CoursesModel course)
+    {
+        if (course?.Id == null)
+            return;
+        CourseSearch = "";
+        await Shell.Current.GoToAsync("CourseDetails", false, new Dictionary<string, object> { { "ItemId", course.Id } });
+    }
+
+    /// <summary>Joins a live class from its home tile, as the live classes page does.</summary>
+    [RelayCommand]
+    public async Task OpenLiveClassFromHome(LiveClass liveClass)
+    {
+        var token = await _storage.GetToken();
+        var personalInfo = _infoContainer.getUserInfo()?.personal_info;
+        if (liveClass?.Id == null || token == null || personalInfo == null)
+            return;
+        var launcher = new LiveClassLauncher(_serverLogger, _logger, _storage, _uniqueIdHelper);
+        await launcher.LaunchLiveClass(liveClass.Id, token, "YOUR_APP_ID", personalInfo.id ?? "", personalInfo.mobile ?? "",
+            personalInfo.name ?? personalInfo.sid?.ToString() ?? "");
     }
 
     public async Task GetUserInfo()

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using LantaVia.ApiService;
 using LantaVia.ApiService.NetworkModels;
 using LantaVia.ApiService.NetworkServices;
-using LantaVia.Components;
 using LantaVia.Config;
 using LantaVia.Extenstions;
 using LantaVia.Storage;

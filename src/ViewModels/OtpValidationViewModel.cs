@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using LantaVia.ApiService.NetworkModels;
 using LantaVia.ApiService.NetworkServices;
 using LantaVia.Config;
-using LantaVia.Debug;
 using LantaVia.Extenstions;
 using LantaVia.Factory;
 using LantaVia.Storage;

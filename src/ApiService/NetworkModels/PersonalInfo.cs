@@ -24,7 +24,7 @@ public record PersonalInfo(
 	bool? skip_mobile_verification,
 	bool? latest_daf_required,
 	bool? admission_daf_required,
-	bool? allow_sm_print,
+	bool? allow_sm_print = null,
 	bool? sm_center_wm = false,
 	bool? sm_footer_wm = false,
 	bool? sm_invisible_wm = false,

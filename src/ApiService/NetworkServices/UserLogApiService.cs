@@ -1,7 +1,6 @@
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using LantaVia.ApiService.NetworkModels;
-using LantaVia.ExeVlcConnector;
 using LantaVia.Extenstions;
 using static System.Text.Json.JsonElement;
 

@@ -1,7 +1,6 @@
 using Microsoft.Extensions.Logging;
 using Microsoft.Maui.Controls.Shapes;
 using LantaVia.ApiService.NetworkModels;
-using LantaVia.Animations;
 using LantaVia.Popups;
 using LantaVia.Storage;
 using LantaVia.Utils;
@@ -145,55 +144,6 @@ namespace LantaVia.Views.CorePages;
         {
 
             await GetCourseList();
-        }
-
-        /// <summary>
-        /// Records attendance for a joined live class when user info is present. Taps within 2
-        /// seconds of the previous one are ignored, so a double tap adds one participant record,
-        /// not two.
-        /// </summary>
-        private void OnLiveClassAttendButtonClicked(object sender, LiveClass item)
-        {
-            var timestamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            // The comparison uses whole Unix seconds. With a last tap at 1000, a tap at 1002 is
-            // dropped (2 is not > 2) and a tap at 1003 goes through.
-            if (infoContainer.getUserInfo() != null && timestamp - clickedLastLiveClass > 2)
-            {
-                clickedLastLiveClass = timestamp;
-                // The participant record is built and stored off the UI thread. The task goes into
-                // a field and is never awaited here, so the result of AddParticipantAsync and any
-                // exception it throws are not seen by this handler.
-                testing = Task.Run(async () =>
-                {
-
-                    var participantItem = new ParticipantItem
-
-                    {
-                        ParticipantId = uniqueIdHelper.GetUniqueID(),
-                        EventName = item.EventName,
-                        AppName = "GarvaRio",
-                        AttendLinkURL = item.AttendLinkURL,
-                        CheckInStatus = 0,
-                        UserType = "Main Site Website/Application",
-                        EventID = item.EventID,
-                        MeetingID = item.MeetingID,
-                        Time = DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
-                        userId = infoContainer.getUserInfo().UserId,
-
-                    };
-                    bool addParticipantSuccessful = await storage.AddParticipantAsync(participantItem);
-                });
-            }
-            else
-            {
-                // A dropped tap still moves the timestamp forward, so steady tapping keeps
-                // restarting the 2-second window. Missing user info also lands here and refreshes
-                // the window.
-                this.clickedLastLiveClass = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            }
-
-
-
         }
 
         private async void OnCourseScrollRightButtonClicked(object sender, EventArgs e)

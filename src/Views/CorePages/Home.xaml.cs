@@ -1,5 +1,4 @@
 using LantaVia.ApiService.NetworkModels;
-using LantaVia.Models;
 using LantaVia.Popups;
 using LantaVia.ViewModels;
 using static Microsoft.Maui.Controls.VisualElement;

@@ -1,86 +1,16 @@
 using System.Collections.ObjectModel;
 using System.Text.Json;
 using LantaVia.ApiService.NetworkModels;
-using LantaVia.BasePages;
-using LantaVia.ConstRecources;
-using LantaVia.Popups.DevicePopup;
-using LantaVia.ResourcesValues;
-using LantaVia.Services.Logging;
-using LantaVia.Views.Authentication;
-using LantaVia.Views.Notifications;
-using XPopup = LantaVia.Xpopup.XPopupService;
 
 namespace LantaVia.Views.CorePages;
 
 public partial class RegisteredDevices : ContentPage
 {
-    public ObservableCollection<DevicesListItem> LoadData { get; set; }
-
     /// <summary>
     /// Built once per type and shared by every card; CreateDeviceCard runs per item, so each card
     /// gets its own controls while the layout lives in code instead of XAML.
     /// </summary>
     public static readonly DataTemplate DeviceTemplate = new DataTemplate(CreateDeviceCard);
-
-    DevicesListItem devicesListItem = new DevicesListItem ();
-    public RegisteredDevices ()
-    {
-        InitializeComponent ();
-        // The page is its own binding context, so XAML bindings resolve against LoadData on this
-        // instance.
-        BindingContext = this;
-        LoadData = new ();
-    }
-
-    /// <summary>
-    /// Loading happens only on the first appearance; returning from a popup or another page keeps
-    /// the list as it was instead of reloading.
-    /// </summary>
-    bool _alwaysLoad = true;
-    protected override async void OnAppearing()
-    {
-        base.OnAppearing();
-        if (_alwaysLoad)
-        {
-            _alwaysLoad = false;
-            // The load runs inside the shared loading wrapper; the release callback it passes in
-            // is not used here.
-            await BaseLink.LoadingInAction(async(released)=>  await LoadDataFunc(),200);
-        }
-    }
-
-
-    async Task LoadDataFunc()
-    {
-        // Missing staff or organisation preferences fall back to 0, and the query still runs with
-        // those ids.
-        var res = await LorveRixClass.DBLorveRix.LoadRegisteredDeviceSStaffProcedure(Preferences.Get("Staff_ID", 0), 
-            Preferences.Get("Organization_Id", 0));
-        // Clearing and refilling the same collection keeps the bound list attached, so the view
-        // updates from collection change events instead of a rebound source.
-        LoadData.Clear();
-        foreach (var res_data in res)
-            LoadData.Add(res_data);
-
-    }
-
-
-    /// <summary>
-    /// Details open only when online; offline, an error notice is shown and nothing else happens.
-    /// </summary>
-    async void CommentEditBtn_Clicked()
-    {
-        if (!BaseLink.HasInternet)
-        {
-            AlertService.ErrorNotification(MyAppResources.YouDontHaveActiveIntrnet);
-            return;
-        }
-
-        // The popup is given the page field, which is set only when the page is created and never
-        // from the card that was tapped.
-        XPopup.Show(new DevicePopup(devicesListItem), null, false, PopupAnimation.None);
-
-    }
 
     /// <summary>
     /// Throws if the key is missing from the application resources, so each key used below must be

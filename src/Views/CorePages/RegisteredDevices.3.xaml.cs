@@ -8,6 +8,8 @@ namespace LantaVia.Views.CorePages
     {
         private sealed partial class ep
         {
+            internal object[]? parentValues;
+
             internal object LoadDataTemplate()
             {
                 var captionColor = Color.FromRgba("#444444");

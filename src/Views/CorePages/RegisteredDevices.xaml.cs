@@ -4,6 +4,22 @@ namespace LantaVia.Views.CorePages;
 
 public partial class RegisteredDevices : ContentPage
 {
+    private readonly DeviceRegistrationViewModel viewModel;
+
+    public RegisteredDevices(DeviceRegistrationViewModel viewModel)
+    {
+        InitializeComponent();
+        this.viewModel = viewModel;
+        BindingContext = viewModel;
+        HistoryList.ItemTemplate = new DataTemplate(new ep { parentValues = [this, Resources] }.LoadDataTemplate);
+    }
+
+    protected override async void OnAppearing()
+    {
+        base.OnAppearing();
+        await viewModel.GetRegisteredDevices();
+    }
+
     /// <summary>
     /// Returns the devices plus a flag; the flag is false when the view model or its
     /// DeviceChangeDetails is null, so a caller can tell "no path" apart from a null array.

@@ -4,14 +4,8 @@ using LantaVia.ViewModels;
 
 namespace LantaVia.Views.CorePages.CourseDetails;
 
-[QueryProperty("ItemId", "ItemId")] // gets the item id from the navigation query
 public partial class CourseDetails : ContentPage
 {
-    public CourseDetails()
-    {
-        InitializeComponent();
-    }
-
     // one breadcrumb entry: the folder button followed by a "/" separator
     private DataTemplate CreateBreadcrumbTemplate()
     {

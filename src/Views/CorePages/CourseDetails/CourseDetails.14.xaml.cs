@@ -18,8 +18,8 @@ public partial class CourseDetails
                 BackgroundColor = Colors.White
             };
 
-            // Binds IsEnabled to the whole binding context object rather than to a property of it.
-            label.SetBinding(VisualElement.IsEnabledProperty, new Binding("."));
+            // Binds IsEnabled to the tab's Enabled flag.
+            label.SetBinding(VisualElement.IsEnabledProperty, new Binding(nameof(TabModel.Enabled)));
             label.SetBinding(Label.TextProperty, new Binding(nameof(TabModel.Title)));
             // This local text colour is only a starting value. The Normal and PointerOver setters
             // replace it once the visual state manager applies a state.

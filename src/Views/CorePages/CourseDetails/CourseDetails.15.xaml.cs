@@ -1,30 +1,9 @@
 using LantaVia.ApiService;
 using LantaVia.ApiService.NetworkModels;
-using LantaVia.DatabaseTables;
-using LantaVia.Services.AppLogging;
-using LantaVia.Services.CourseItemDownloadService;
-using LantaVia.Services.Database;
 using LantaVia.Utils;
-using LantaVia.Views.CoreComponents.Courses.AllCourses;
-using LantaVia.Views.CoreComponents.Courses.CourseDetails;
-using LantaVia.Views.CorePages.CourseDetailCoreComponents;
-using LantaVia.Views.CorePages.SubTopic;
-using LantaVia.Views.CoreComponents.Courses.SubTopic;
 using System;
-using CommunityToolkit.Maui.Core.Extensions;
-using LantaVia.Services.FileSecurity;
 
 namespace LantaVia.Views.CorePages.CourseDetails;
-[QueryProperty(nameof(ItemId), nameof(ItemId))]
-public partial class CourseDetails : ContentPage
-{
-    public CourseDetails()
-    {
-        InitializeComponent();
-
-    }
-}
-
 public class CourseFileTypeTemplateSelector : DataTemplateSelector
 {
     public DataTemplate? VideoNotDownloaded { get; set; }

@@ -4,13 +4,11 @@ using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Networking;
 using Microsoft.Maui.Storage;
-using Sentry;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
 using LantaVia.ApiService;
 using LantaVia.ApiService.NetworkModels;
-using LantaVia.CustomView;
 using LantaVia.Extenstions;
 using LantaVia.Popups;
 using LantaVia.Storage;
@@ -19,16 +17,7 @@ using LantaVia.ViewModels;
 
 namespace LantaVia.Views.CorePages.CourseDetails;
 // Represents a page for viewing course details, implementing logic for tabbed navigation and interactions
-[QueryProperty(nameof(ItemId), "ItemId")]
 public partial class CourseDetails : ContentPage{
-    ISmallDataStorage storage;
-    readonly ServerLogger serverLogger;
-    CourseDetailsViewModel viewModel;
-    Microsoft.Extensions.Logging.ILogger<CourseDetails> logger;
-    IUserInfoContainer infoContiner;
-    UniqueIdHelper uniqueIdHelper;
-    RequestVideoAccessPopup requestVideoAccessPopup;
-    SubmitMainsTestPracticeCopyPopup submitMainsTestPopup ;
 
     // This async method handles the logic for deleting a study material file from the course details view.
     // It first checks for internet connectivity and prompts the user with error measure response if unavailable.
@@ -141,10 +130,8 @@ public partial class CourseDetails : ContentPage{
     /// </summary>
     /// <param name="sender">The object that triggered the click event (expected to be a View with a CourseFolderItem BindingContext).</param>
     /// <param name="e">The event arguments associated with the click event.</param>
-    private async void LiveClassJoinHorizontalCourseItemTemplate_AttendClicked(object sender, EventArgs e){
+    private async void LiveClassJoinHorizontalCourseItemTemplate_AttendClicked(object? sender, CourseFolderItem item){
         if (sender is not View view) return;
-        
-        if (view.BindingContext is not CourseFolderItem item) return;
 
         try {
             // The stored flag picks the device id source: the motherboard serial when it is known

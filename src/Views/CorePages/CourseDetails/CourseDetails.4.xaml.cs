@@ -11,7 +11,6 @@ using LantaVia.ViewModels;
 
 namespace LantaVia.Views.CorePages.CourseDetails;
 
-[QueryProperty(nameof(ItemId), nameof(ItemId))]
 public partial class CourseDetails : ContentPage
 {
     /// <summary>
@@ -21,7 +20,7 @@ public partial class CourseDetails : ContentPage
     private async void OnOpenPdfTapped(object? sender, EventArgs e)
     {
         var connected =
-            await Connectivity.Current.IsInternetReachableQuickCascadingAsync(runBasicTestFirst: true);
+            await Connectivity.Current.IsInternetReachableQuickCascadingAsync(skipPing: true);
 
         if (!connected)
         {
@@ -67,7 +66,7 @@ public partial class CourseDetails : ContentPage
                     var wmData = viewModel.CurrentProcessingItem?.Data.Wm_Data;
 
                     await pdfLauncher.processFileForWatermark(
-                        processedId: file.Id,
+                        DocumentId: file.Id,
                         courseId: courseIdOfExtractingItem,
                         wmData: wmData);
 
@@ -101,9 +100,9 @@ public partial class CourseDetails : ContentPage
             }
             catch (Exception exc)
             {
-                await viewModel.sendErrorEvents(smeName: "error on OpenPdf:CourseDetails.xaml.cs",
-                    stack_trace: exc?.StackTrace?.ToString() ?? "No stack trace generated",
-                    message: exc.Message);
+                await viewModel.sendErrorEvents(error: "error on OpenPdf:CourseDetails.xaml.cs",
+                    data: exc?.StackTrace?.ToString() ?? "No stack trace generated",
+                    description: exc.Message);
 
                 await Shell.Current.DisplayAlert("Alert", "some issue while launching pdf", "Cancel");
                 logger.LogCritical(exc, ":issue while opening pdf");

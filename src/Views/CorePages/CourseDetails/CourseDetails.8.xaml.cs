@@ -4,14 +4,11 @@ using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Layouts;
 using Syncfusion.Maui.Toolkit.TabView;
-using Syncfusion.Maui.Toolkit.Popup;
 using LantaVia.ApiService.NetworkModels;
-using LantaVia.ApiService.NetworkModules;
 using LantaVia.ViewModels;
 
 namespace LantaVia.Views.CorePages.CourseDetails;
 
-[QueryProperty(nameof(ItemId), nameof(ItemId))]
 public partial class CourseDetails : ContentPage
 {
     // Content of a tab item: shown only for enabled tabs that hold the course content.
@@ -80,7 +77,7 @@ public partial class CourseDetails : ContentPage
 
         var breadcrumbItems = new HorizontalStackLayout();
         breadcrumbItems.SetBinding(BindableLayout.ItemsSourceProperty, ToViewModel("Breadcrumbs"));
-        BindableLayout.SetItemTemplate(breadcrumbItems, new DataTemplate(CreateBreadcrumbItem));
+        BindableLayout.SetItemTemplate(breadcrumbItems, CreateBreadcrumbTemplate());
 
         breadcrumbScroll.Content = breadcrumbItems;
         breadcrumbBar.Children.Add(breadcrumbScroll);

@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Extensions;
 using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Mvvm.Messaging;
 using LantaVia.ApiService;
@@ -59,6 +58,7 @@ namespace LantaVia.Views.CorePages.CourseDetails
         public CourseDetails(IFileExtractor<bool> FileExtractor, CourseDetailsViewModel viewModel, ISmallDataStorage storage, DatabaseFactory factory, ILogger<CourseDetails> logger, IUserInfoContainer infoContiner, UniqueIdHelper uniqueIdHelper, ServerLogger serverLogger)
         {
             InitializeComponent();
+            SetupTemplates();
             this.viewModel = viewModel;
             this.FileExtractor = FileExtractor;
             BindingContext = viewModel;

@@ -1,5 +1,4 @@
 using LantaVia.ApiService.NetworkModels;
-using LantaVia.Queries;
 using LantaVia.Utils;
 using LantaVia.CustomViews;
 using LantaVia.Storage;
@@ -15,7 +14,7 @@ public partial class TabbedLiveClasses : ContentView
     LiveClassesViewModel viewModel;
     ISmallDataStorage storage;
     ILogger<TabbedLiveClasses> logger;
-    public required IUserInfoContainer containerUserInfo;
+    public IUserInfoContainer containerUserInfo;
     private UniqueIdHelper uniqueIdHelper;
     private Task? liveClassLaunchTask;
     private ServerLogger serverLogger;

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using LantaVia.Models.Course;
 using LantaVia.Utils;
 using LantaVia.ViewModels;
 using Microsoft.Maui.Controls;

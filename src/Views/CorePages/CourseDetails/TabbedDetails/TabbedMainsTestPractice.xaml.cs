@@ -1,11 +1,7 @@
 using LantaVia.ApiService;
 using LantaVia.ApiService.NetworkModels;
 using LantaVia.CustomViews;
-using LantaVia.Helpers;
 using LantaVia.ViewModels;
-using LantaVia.ViewModels.HomePageViewModels;
-using LantaVia.ViewModels.ModalViewmodel;
-using LantaVia.Views.DashboardAffairs;
 
 namespace LantaVia.Views.CorePages.CourseDetails.TabbedDetails;
 

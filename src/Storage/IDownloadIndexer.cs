@@ -1,0 +1,5 @@
+namespace LantaVia.Storage;
+
+public interface IDownloadIndexer
+{
+}

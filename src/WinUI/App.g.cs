@@ -1,0 +1,16 @@
+// What the WinUI XAML compiler generates for WinUI/App.xaml: the program's entry point and the
+// App class's base type.
+namespace LantaVia.WinUI;
+
+public static class Program
+{
+    [STAThread]
+    private static void Main(string[] args)
+    {
+        Microsoft.UI.Xaml.Application.Start(p => new App());
+    }
+}
+
+public partial class App : Microsoft.Maui.MauiWinUIApplication
+{
+}

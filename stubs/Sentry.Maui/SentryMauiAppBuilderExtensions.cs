@@ -1,0 +1,17 @@
+// Stand-in for Sentry.Maui's UseSentry (not served). The options type is the served Sentry
+// package's; the options the app configures are kept in the services, and the SDK is not started:
+// no error report leaves this machine.
+using Sentry;
+
+namespace Microsoft.Maui.Hosting;
+
+public static class SentryMauiAppBuilderExtensions
+{
+    public static MauiAppBuilder UseSentry(this MauiAppBuilder builder, Action<SentryOptions> configureOptions)
+    {
+        var options = new SentryOptions();
+        configureOptions(options);
+        builder.Services.AddSingleton(options);
+        return builder;
+    }
+}
