@@ -1,18 +1,28 @@
+using System.Reflection;
+using LantaVia.ApiService.NetworkModels;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Maui;
 using Microsoft.Maui.Controls;
+using Microsoft.Maui.Storage;
 
 namespace LantaVia.Tests;
 
 /// <summary>
-/// Starts the app once for the test run, as its Main does (Application.Start with WinUI's App),
-/// on its own thread, with a fresh app-data folder.
+/// Starts the API stand-in and then the app, once for the test run: the app as its Main does
+/// (Application.Start with WinUI's App), on its own thread, with a fresh app-data folder and the
+/// API address pointed at the stand-in.
 /// </summary>
 public sealed class AppFixture
 {
     public AppFixture()
     {
-        AppData = Path.Combine(Path.GetTempPath(), "lantavia-tests-" + Guid.NewGuid().ToString("N"));
+        var root = Path.Combine(Path.GetTempPath(), "lantavia-tests-" + Guid.NewGuid().ToString("N"));
+        AppData = Path.Combine(root, "app");
+        ServerData = Path.Combine(root, "server");
+        Server = ApiServer.Server.Create("http://127.0.0.1:0", Path.Combine(AppContext.BaseDirectory, "seed.json"), ServerData);
+        Server.StartAsync().Wait();
         Environment.SetEnvironmentVariable("LANTAVIA_APPDATA", AppData);
-        Environment.SetEnvironmentVariable("LANTAVIA_API_URL", Environment.GetEnvironmentVariable("LANTAVIA_TEST_API_URL") ?? "http://127.0.0.1:9/");
+        Environment.SetEnvironmentVariable("LANTAVIA_API_URL", Server.Urls.First());
         var thread = new Thread(() => Microsoft.UI.Xaml.Application.Start(p => new LantaVia.WinUI.App())) { IsBackground = true, Name = "UI" };
         thread.Start();
         Host.Ready.Wait(TimeSpan.FromSeconds(60));
@@ -20,12 +30,100 @@ public sealed class AppFixture
 
     public string AppData { get; }
 
-    public static Task GoTo(string route) => Host.InvokeAsync(() => Shell.Current.GoToAsync(route));
+    public string ServerData { get; }
 
-    public static Task<string> Location() => Host.InvokeAsync(() => Shell.Current.CurrentState.Location.OriginalString);
+    public WebApplication Server { get; }
+
+    public string Otp(string mobile) => File.ReadAllText(Path.Combine(ServerData, $"otp-{mobile}.txt"));
 }
 
 [CollectionDefinition("app")]
 public sealed class AppCollection : ICollectionFixture<AppFixture>
 {
+}
+
+/// <summary>Drives the running app as a person would: finds views, types, clicks and taps.</summary>
+public static class Ui
+{
+    public static Task<string> Location() => Host.InvokeAsync(() => Shell.Current.CurrentState.Location.OriginalString);
+
+    public static Task GoTo(string route, IDictionary<string, object>? query = null) =>
+        Host.InvokeAsync(() => query == null ? Shell.Current.GoToAsync(route) : Shell.Current.GoToAsync(route, query));
+
+    public static Task WaitForPage<TPage>() where TPage : Page =>
+        Host.WaitFor(() => Shell.Current.CurrentPage is TPage, what: typeof(TPage).Name);
+
+    public static Task WaitForLine(string text, int from = 0) =>
+        Host.WaitFor(() => Host.Lines.Skip(from).Any(l => l.Contains(text)), what: $"a line with \"{text}\"");
+
+    public static IEnumerable<Element> Descendants(Element root) =>
+        ((IVisualTreeElement)root).GetVisualChildren().OfType<Element>().SelectMany(c => Descendants(c).Prepend(c));
+
+    public static T Find<T>(Func<T, bool>? match = null) where T : Element =>
+        Descendants(Shell.Current.CurrentPage).OfType<T>().First(e => match == null || match(e));
+
+    public static T Named<T>(string name) where T : Element => (T)Shell.Current.CurrentPage.FindByName(name);
+
+    public static Task Type(string entryName, string text) => Host.InvokeAsync(() => Named<Entry>(entryName).Text = text);
+
+    public static Task Click(string text) => Host.InvokeAsync(() =>
+    {
+        ((IButton)Find<Button>(b => b.Text == text)).Clicked();
+        return true;
+    });
+
+    /// <summary>Taps the view's tap gestures, as a click on it would.</summary>
+    public static Task Tap(Func<View> view) => Host.InvokeAsync(() =>
+    {
+        var target = view();
+        var send = typeof(TapGestureRecognizer).GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .First(m => m.Name == "SendTapped");
+        foreach (var tap in target.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+            send.Invoke(tap, send.GetParameters().Length == 1 ? [target] : [target, null]);
+        return true;
+    });
+
+    public static Task TapNamed(string name) => Tap(() => Named<View>(name));
+
+    /// <summary>Taps the view whose tap runs the page's command of that name.</summary>
+    public static Task TapCommand(string command) => Tap(() =>
+    {
+        var model = Shell.Current.CurrentPage.BindingContext;
+        var wanted = model.GetType().GetProperty(command)!.GetValue(model);
+        return Descendants(Shell.Current.CurrentPage).OfType<View>()
+            .First(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.Command == wanted));
+    });
+
+    /// <summary>Signs out the way a 401 does: clears storage and the local user, back to the sign-in page.</summary>
+    public static async Task Reset()
+    {
+        await Host.Ready;
+        await Host.InvokeAsync(async () =>
+        {
+            SecureStorage.Default.RemoveAll();
+            Host.Services.GetRequiredService<Factory.DatabaseFactory>().DeleteInstance();
+            await Shell.Current.GoToAsync("//MainPage");
+        });
+        await WaitForPage<Views.MainPage>();
+    }
+
+    /// <summary>Phone number, OTP from the server, login: the sign-in job's steps.</summary>
+    public static async Task SignIn(AppFixture app, string mobile)
+    {
+        await Reset();
+        await Type("phoneNumber", mobile);
+        await Click("Get OTP");
+        await WaitForPage<Views.OtpPage>();
+        await Type("OtpEntry", app.Otp(mobile));
+        await Click("Login");
+    }
+
+    /// <summary>Names this PC on the registration page and registers it.</summary>
+    public static async Task RegisterDevice(string name)
+    {
+        await WaitForPage<Views.DeviceRegistration>();
+        await Type("DeviceName", name);
+        await TapNamed("yesButtonContainer");
+    }
+
 }

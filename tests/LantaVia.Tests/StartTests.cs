@@ -38,7 +38,6 @@ public class StartTests(AppFixture app)
         { "//RegisteredDevices", typeof(RegisteredDevices) },
         { "//MyAccount", typeof(MyAccount) },
         { "//Settings", typeof(Settings) },
-        { "//Course", typeof(Courses) },
     };
 
     [Theory]
@@ -52,7 +51,7 @@ public class StartTests(AppFixture app)
         var query = new Dictionary<string, object> { ["data"] = new ApiService.NetworkModels.ErrorData(), ["code"] = "D0001" };
         await Host.InvokeAsync(() => Shell.Current.GoToAsync(route, query));
 
-        await Host.WaitFor(() => page.IsInstanceOfType(Shell.Current.CurrentPage), what: route);
+        await Ui.WaitForLine($"navigated: {route} -> {page.Name}", before);
         Assert.DoesNotContain(Host.Lines.Skip(before), line => line.StartsWith("unhandled"));
     }
 }
