@@ -80,6 +80,8 @@ public static class Host
 
     public static Task<T> InvokeAsync<T>(Func<T> work) => InvokeAsync(() => Task.FromResult(work()));
 
+    public static Task InvokeAsync(Action work) => InvokeAsync(() => { work(); return true; });
+
     /// <summary>Waits until the condition, checked on the UI thread, holds.</summary>
     public static async Task WaitFor(Func<bool> condition, TimeSpan? timeout = null, string? what = null)
     {
@@ -90,6 +92,26 @@ public static class Host
                 throw new TimeoutException("waited for " + (what ?? "a condition") + "\n" + string.Join("\n", Lines.TakeLast(30)));
             await Task.Delay(50);
         }
+    }
+
+    /// <summary>
+    /// The views a list shows for its items, made from its item template as a platform list
+    /// makes them when they scroll into view (placed under the list, each bound to its item).
+    /// </summary>
+    public static IReadOnlyList<View> Realize(ItemsView list)
+    {
+        var views = new List<View>();
+        foreach (var item in list.ItemsSource ?? Array.Empty<object>())
+        {
+            var template = list.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, list) : list.ItemTemplate;
+            if (template?.CreateContent() is not View view)
+                continue;
+            view.BindingContext = item;
+            view.Parent = list;
+            SendLoaded(view);
+            views.Add(view);
+        }
+        return views;
     }
 
     /// <summary>Closes the window as its close button would.</summary>
@@ -184,7 +206,8 @@ public static class Host
         if (page.Handler != null)
             return;
         page.Handler = new StandInHandler(context!);
-        SendLoaded(page);
+        // On screen once the navigation, with its Appearing, is done.
+        Loop.Post(() => SendLoaded(page));
     }
 
     /// <summary>Raises Loaded on the element and its descendants, as a platform does once they are on screen.</summary>

@@ -64,6 +64,14 @@ public static class Ui
 
     public static T Named<T>(string name) where T : Element => (T)Shell.Current.CurrentPage.FindByName(name);
 
+    /// <summary>The page's views, with the items its lists show.</summary>
+    public static IEnumerable<Element> Shown() => Descendants(Shell.Current.CurrentPage)
+        .SelectMany(e => e is ItemsView list ? Host.Realize(list).SelectMany(v => Descendants(v).Prepend(v)).Prepend(e) : [e]);
+
+    /// <summary>Taps the first shown view bound to an item that matches, where it has a tap.</summary>
+    public static Task TapItem<TItem>(Func<TItem, bool> match) => Tap(() => Shown().OfType<View>()
+        .First(v => v.BindingContext is TItem item && match(item) && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()));
+
     public static Task Type(string entryName, string text) => Host.InvokeAsync(() => Named<Entry>(entryName).Text = text);
 
     public static Task Click(string text) => Host.InvokeAsync(() =>
@@ -117,6 +125,19 @@ public static class Ui
         await Type("OtpEntry", app.Otp(mobile));
         await Click("Login");
     }
+
+    /// <summary>Signs in and registers this PC when asked: the courses page of a ready account.</summary>
+    public static async Task SignInReady(AppFixture app, string mobile)
+    {
+        await SignIn(app, mobile);
+        await Host.WaitFor(() => Shell.Current.CurrentPage is Views.CorePages.Courses or Views.DeviceRegistration, what: "courses or registration");
+        if (Shell.Current.CurrentPage is Views.DeviceRegistration)
+            await RegisterDevice("Test Computer");
+        await Host.WaitFor(() => Shell.Current.CurrentPage is Views.CorePages.Courses { BindingContext: ViewModels.CourseViewModel { CourseListOriginal.Count: > 0 } },
+            what: "the course list");
+    }
+
+    public static T Model<T>() => (T)Shell.Current.CurrentPage.BindingContext;
 
     /// <summary>Names this PC on the registration page and registers it.</summary>
     public static async Task RegisterDevice(string name)
