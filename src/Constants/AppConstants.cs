@@ -12,7 +12,7 @@ public static class AppConstants
     /// <summary>Process names of the companion programs: Player/, PdfViewer/ and LiveClasses/ hold NAME.exe.</summary>
     public const string PLAYER_NAME = "LantaViaPlayer";
     public const string VIEWER_NAME = "LantaViaViewer";
-    public const string LIVE_CLASS_NAME = "LantaViaLiveClasses";
+    public const string LIVE_CLASS_NAME = "LantaViaLive";
 
     /// <summary>Separates the fields of the line sent to the live-class program.</summary>
     public const string DIVIDER = "|#|#|";

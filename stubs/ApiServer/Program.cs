@@ -10,7 +10,8 @@ public static class Program
     public static void Main(string[] args)
     {
         var urls = args.SkipWhile(a => a != "--urls").Skip(1).FirstOrDefault() ?? "http://127.0.0.1:5080";
-        var app = Server.Create(urls, Path.Combine(AppContext.BaseDirectory, "seed.json"),
+        var media = args.SkipWhile(a => a != "--media-urls").Skip(1).FirstOrDefault() ?? "https://127.0.0.1:5081";
+        var app = Server.Create(urls, media, Path.Combine(AppContext.BaseDirectory, "seed.json"),
             Environment.GetEnvironmentVariable("APISERVER_DATA") ?? Path.Combine(Path.GetTempPath(), "lantavia-api"));
         app.Run();
     }

@@ -4,20 +4,40 @@
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
 using System.Text.Json;
+using System.Security.Cryptography.X509Certificates;
 using System.Text.Json.Nodes;
 
 namespace ApiServer;
 
 public static class Server
 {
-    public static WebApplication Create(string urls, string seedPath, string dataDir)
+    /// <summary>
+    /// The API on apiUrl (plain HTTP) and, when the certificate of stubs/setup.sh is there, the media
+    /// (video chunks, files, the mirror-test file) on mediaUrl over HTTPS.
+    /// </summary>
+    public static WebApplication Create(string apiUrl, string mediaUrl, string seedPath, string dataDir)
     {
         var builder = WebApplication.CreateSlimBuilder();
-        builder.WebHost.UseUrls(urls);
+        builder.WebHost.UseKestrelHttpsConfiguration();
+        var certDir = Environment.GetEnvironmentVariable("APISERVER_CERT_DIR") ?? "/var/lib/lantavia-media";
+        var certificate = Path.Combine(certDir, "cert.pem");
+        if (File.Exists(certificate))
+        {
+            var cert = X509Certificate2.CreateFromPemFile(certificate, Path.Combine(certDir, "key.pem"));
+            builder.WebHost.ConfigureKestrel(k => k.ConfigureHttpsDefaults(o => o.ServerCertificate = cert));
+            builder.WebHost.UseUrls(apiUrl, mediaUrl);
+        }
+        else
+        {
+            Console.WriteLine($"no certificate in {certDir} (run stubs/setup.sh): media is not served");
+            builder.WebHost.UseUrls(apiUrl);
+        }
         builder.Logging.ClearProviders();
         var app = builder.Build();
         var state = new State(JsonNode.Parse(File.ReadAllText(seedPath))!.AsObject(), dataDir).Started();
+        state.MediaHost = () => app.Urls.Where(u => u.StartsWith("https://")).Select(u => new Uri(u).Authority).FirstOrDefault() ?? "";
         Map(app, state);
+        Media.Map(app, state);
         return app;
     }
 
@@ -60,7 +80,7 @@ public static class Server
             return Results.Json(new { access_token = token, token_type = "Bearer", expires_in = 86400, scope = "read write", refresh_token = "" });
         });
 
-        api.MapGet("personal-info/", (HttpRequest req) => state.Authorize(req, out var user, devices: false) ?? Results.Json(new { personal_info = user!["personal_info"] }));
+        api.MapGet("personal-info/", (HttpRequest req) => state.Authorize(req, out var user, devices: false) ?? Results.Json(new { personal_info = state.WithMedia(user!["personal_info"]) }));
 
         api.MapPost("logout/", (HttpRequest req) =>
         {

@@ -16,6 +16,13 @@ internal sealed class State(JsonObject seed, string dataDir)
     public ConcurrentDictionary<string, ConcurrentDictionary<string, bool>> ReadNotifications { get; } = new();
     public ConcurrentDictionary<string, string> ExtendRequests { get; } = new();
     public JsonArray Reasons => Seed["device_remove_reasons"]!.AsArray();
+
+    /// <summary>host:port of the HTTPS media address, once the server listens.</summary>
+    public Func<string> MediaHost { get; set; } = () => "";
+
+    /// <summary>The node with "{media}" in its texts pointed at the media address.</summary>
+    public JsonNode? WithMedia(JsonNode? node) =>
+        node == null ? null : JsonNode.Parse(node.ToJsonString().Replace("{media}", "https://" + MediaHost() + "/media"));
     private readonly object gate = new();
 
     /// <summary>A seeded active device counts as active from the server's start.</summary>
@@ -160,6 +167,10 @@ internal sealed class State(JsonObject seed, string dataDir)
     private IEnumerable<(JsonObject Course, string Folder, JsonObject Item)> Items(JsonObject user) =>
         CoursesOf(user).SelectMany(c => c["items"]!.AsObject().SelectMany(f => f.Value!.AsArray().Select(i => (c, f.Key, i!.AsObject()))));
 
+    public JsonNode? VideoData(string videoId) => Seed["courses"]!.AsArray()
+        .SelectMany(c => c!["items"]!.AsObject().SelectMany(f => f.Value!.AsArray()))
+        .Select(i => i!["data"]).FirstOrDefault(d => d?["id"]?.GetValue<string>() == videoId);
+
     public JsonObject? Item(JsonObject user, string id) => Items(user).FirstOrDefault(x => x.Item["id"]!.GetValue<string>() == id).Item;
 
     public IResult CourseFolder(HttpRequest req, string courseId, string? folderId)
@@ -189,7 +200,7 @@ internal sealed class State(JsonObject seed, string dataDir)
         return Results.Json(new
         {
             course = Pick(course, "id", "title", "details", "pricing_model", "start_date_time", "expiry_date_time", "created_on", "expiry_extend_request_allowed", "tab_list"),
-            course_item = new { item_list = list },
+            course_item = new { item_list = WithMedia(new JsonArray(list)) },
             breadcrumb_list = crumbs,
         });
     }
@@ -204,7 +215,7 @@ internal sealed class State(JsonObject seed, string dataDir)
             return Results.Json(new { error_description = new[] { "This course has no mains practice" }, code = "", data = new JsonObject() }, statusCode: 404);
         var model = Pick(course, "id", "title", "details", "tab_list");
         model["subject_list"] = practice["subject_list"]!.DeepClone();
-        model["submission_list"] = practice["submission_list"]!.DeepClone();
+        model["submission_list"] = WithMedia(practice["submission_list"]);
         return Results.Json(new
         {
             course = model,

@@ -19,10 +19,10 @@ public sealed class AppFixture
         var root = Path.Combine(Path.GetTempPath(), "lantavia-tests-" + Guid.NewGuid().ToString("N"));
         AppData = Path.Combine(root, "app");
         ServerData = Path.Combine(root, "server");
-        Server = ApiServer.Server.Create("http://127.0.0.1:0", Path.Combine(AppContext.BaseDirectory, "seed.json"), ServerData);
+        Server = ApiServer.Server.Create("http://127.0.0.1:0", "https://127.0.0.1:0", Path.Combine(AppContext.BaseDirectory, "seed.json"), ServerData);
         Server.StartAsync().Wait();
         Environment.SetEnvironmentVariable("LANTAVIA_APPDATA", AppData);
-        Environment.SetEnvironmentVariable("LANTAVIA_API_URL", Server.Urls.First());
+        Environment.SetEnvironmentVariable("LANTAVIA_API_URL", Server.Urls.First(u => u.StartsWith("http://")));
         var thread = new Thread(() => Microsoft.UI.Xaml.Application.Start(p => new LantaVia.WinUI.App())) { IsBackground = true, Name = "UI" };
         thread.Start();
         Host.Ready.Wait(TimeSpan.FromSeconds(60));
@@ -108,8 +108,13 @@ public static class Ui
         await Host.Ready;
         await Host.InvokeAsync(async () =>
         {
+            var factory = Host.Services.GetRequiredService<Factory.DatabaseFactory>();
+            var db = await factory.GetDatabaseInstance();
             SecureStorage.Default.RemoveAll();
-            Host.Services.GetRequiredService<Factory.DatabaseFactory>().DeleteInstance();
+            await db.DeleteUserInfoAsync();
+            Utils.GenericUtils.CloseChildProcesses();
+            factory.DeleteInstance();
+            await Shell.Current.Navigation.PopToRootAsync(false);
             await Shell.Current.GoToAsync("//MainPage");
         });
         await WaitForPage<Views.MainPage>();
@@ -130,14 +135,43 @@ public static class Ui
     public static async Task SignInReady(AppFixture app, string mobile)
     {
         await SignIn(app, mobile);
-        await Host.WaitFor(() => Shell.Current.CurrentPage is Views.CorePages.Courses or Views.DeviceRegistration, what: "courses or registration");
-        if (Shell.Current.CurrentPage is Views.DeviceRegistration)
+        static bool Ready() => Shell.Current.CurrentPage is Views.CorePages.Courses { BindingContext: ViewModels.CourseViewModel { CourseListOriginal.Count: > 0 } };
+        await Host.WaitFor(() => Ready() || Shell.Current.CurrentPage is Views.DeviceRegistration, what: "the course list or registration");
+        if (await Host.InvokeAsync(() => Shell.Current.CurrentPage is Views.DeviceRegistration))
             await RegisterDevice("Test Computer");
-        await Host.WaitFor(() => Shell.Current.CurrentPage is Views.CorePages.Courses { BindingContext: ViewModels.CourseViewModel { CourseListOriginal.Count: > 0 } },
-            what: "the course list");
+        await Host.WaitFor(Ready, what: "the course list");
     }
 
     public static T Model<T>() => (T)Shell.Current.CurrentPage.BindingContext;
+
+    /// <summary>Opens a course's page at a folder and waits for its items.</summary>
+    public static async Task<ViewModels.CourseDetailsViewModel> OpenCourse(string courseId, string? folder = null)
+    {
+        await GoTo("CourseDetails", new Dictionary<string, object> { ["ItemId"] = courseId });
+        await Host.WaitFor(() => Shell.Current.CurrentPage is Views.CorePages.CourseDetails.CourseDetails
+            && Model<ViewModels.CourseDetailsViewModel>().CourseDetailsList.Count > 0, what: "the course items");
+        var course = await Host.InvokeAsync(Model<ViewModels.CourseDetailsViewModel>);
+        if (folder != null)
+        {
+            await TapItem<ApiService.NetworkModels.CourseFolderItem>(i => i.Id == folder);
+            await Host.WaitFor(() => course.CourseDetailsList.All(i => i.Id != folder), what: "the folder's items");
+        }
+        return course;
+    }
+
+    /// <summary>Taps the tap of the first shown view of a type (a button) bound to the item with that id.</summary>
+    public static Task TapOn<TView>(string itemId) where TView : View => Tap(() => Shown().OfType<TView>()
+        .Where(b => b.BindingContext is ApiService.NetworkModels.CourseFolderItem { Id: var id } && id == itemId)
+        .SelectMany(b => Descendants(b).OfType<View>().Prepend(b))
+        .First(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()));
+
+    /// <summary>Taps the popup's view that shows the text.</summary>
+    public static Task TapPopupText(string text) => Tap(() =>
+    {
+        var label = Host.OpenPopups.SelectMany(p => Descendants(p)).OfType<Label>().First(l => l.Text == text);
+        return (View)Descendants(Host.OpenPopups.Last()).OfType<View>()
+            .First(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && Descendants(v).Contains(label));
+    });
 
     /// <summary>Names this PC on the registration page and registers it.</summary>
     public static async Task RegisterDevice(string name)

@@ -40,8 +40,7 @@ public class SignInTests(AppFixture app)
     [Fact]
     public async Task Start_with_a_stored_token_goes_to_the_courses()
     {
-        await Ui.SignIn(app, "9000000009");
-        await Ui.WaitForPage<DeviceRegistration>();
+        await Ui.SignInReady(app, "9000000009");
         var start = Host.Lines.Count;
 
         await Ui.GoTo("//MainPage");

@@ -416,9 +416,10 @@ namespace LantaVia.Views.CorePages.CourseDetails
             {
                 if (item != null && !viewModel.IsPageLoading)
                 {
-                    // Requires 2.5 times the file size free on drive C:, e.g. a 400 MB video needs
-                    // 1000 MB free, to leave room for the archive plus its extracted copy.
-                    if (((long)(item.Data.Size * 2.5)) > DriveHelper.getDriveSize("C:\\"))
+                    // Requires 2.5 times the file size free on the app-data drive (C: on Windows),
+                    // e.g. a 400 MB video needs 1000 MB free, to leave room for the archive plus its
+                    // extracted copy.
+                    if (((long)(item.Data.Size * 2.5)) > DriveHelper.getDriveSize(Path.GetPathRoot(FileSystem.Current.AppDataDirectory)))
                     {
                         await Shell.Current.DisplayAlert("Warning", "Sync canceled! Insufficient storage ", "OK");
                         return;
