@@ -11,6 +11,7 @@ dpkg -s libgdiplus >/dev/null 2>&1 || need+=(libgdiplus)
 dpkg -s libssl-dev >/dev/null 2>&1 || need+=(libssl-dev)
 command -v gcc >/dev/null 2>&1 || need+=(gcc)
 command -v openssl >/dev/null 2>&1 || need+=(openssl)
+command -v pdftotext >/dev/null 2>&1 || need+=(poppler-utils) # the tests read PDF text with it
 if [ ${#need[@]} -gt 0 ]; then
   export DEBIAN_FRONTEND=noninteractive
   apt-get update

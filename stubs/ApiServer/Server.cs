@@ -38,6 +38,7 @@ public static class Server
         state.MediaHost = () => app.Urls.Where(u => u.StartsWith("https://")).Select(u => new Uri(u).Authority).FirstOrDefault() ?? "";
         Map(app, state);
         Media.Map(app, state);
+        Files.Map(app, state);
         return app;
     }
 
@@ -226,16 +227,24 @@ public static class Server
             var item = state.Item(user!, id);
             if (item == null)
                 return Error("No such item", status: 404);
-            var request = state.ExtendRequests.GetValueOrDefault(id);
+            var requests = state.ExtendRequests.GetOrAdd(id, _ => new());
+            (string Reason, string On)? latest = requests.Count > 0 ? requests[^1] : null;
             return Results.Json(new
             {
                 expiry_extend_request_detail = new
                 {
-                    id,
-                    status = request == null ? "NOT_REQUESTED" : "PENDING",
-                    reason = request ?? "",
-                    expiry_date = item["expiry_date"]?.GetValue<string>() ?? "",
-                    can_request = request == null,
+                    expiry_extend_request_allowed = item["expiry_extend_request_allowed"]?.GetValue<bool>() == true,
+                    has_expiry_extend_request_exhausted = requests.Count >= State.MaxExtendRequests,
+                    max_expiry_extend_request_count = State.MaxExtendRequests,
+                    remaining_expiry_extend_request_count = State.MaxExtendRequests - requests.Count,
+                    expiry_extend_request = latest == null ? null : new
+                    {
+                        status = "REQUESTED",
+                        message = latest.Value.Reason,
+                        title = item["folder_name"]!.GetValue<string>(),
+                        created_on = latest.Value.On,
+                        updated_on = latest.Value.On,
+                    },
                 },
             });
         });
@@ -248,12 +257,17 @@ public static class Server
             if (item == null)
                 return Error("No such item", status: 404);
             var reason = (await Body(req)).Str("reason");
-            if (item["has_expired"]?.GetValue<bool>() != true)
-                return Results.Json(new { success = false, message = "This item has not expired" });
-            if (reason.Length < 10)
-                return Results.Json(new { success = false, message = "Give a reason of at least 10 letters" });
-            if (!state.ExtendRequests.TryAdd(id, reason))
-                return Results.Json(new { success = false, message = "An access request for this item is already pending" });
+            var requests = state.ExtendRequests.GetOrAdd(id, _ => new());
+            if (item["has_expired"]?.GetValue<bool>() != true || item["expiry_extend_request_allowed"]?.GetValue<bool>() != true)
+                return Error("Access to this item cannot be requested");
+            if (reason.Trim().Length < 10)
+                return Error("Give a reason of at least 10 letters");
+            lock (requests)
+            {
+                if (requests.Count >= State.MaxExtendRequests)
+                    return Error("No access requests are left for this item");
+                requests.Add((reason, State.Now()));
+            }
             return Results.Json(new { success = true, message = "Your request has been sent" });
         });
 

@@ -14,7 +14,8 @@ internal sealed class State(JsonObject seed, string dataDir)
     public ConcurrentDictionary<string, string> Tokens { get; } = new();
     public ConcurrentDictionary<string, string> ExternalTokens { get; } = new();
     public ConcurrentDictionary<string, ConcurrentDictionary<string, bool>> ReadNotifications { get; } = new();
-    public ConcurrentDictionary<string, string> ExtendRequests { get; } = new();
+    public const int MaxExtendRequests = 3;
+    public ConcurrentDictionary<string, List<(string Reason, string On)>> ExtendRequests { get; } = new();
     public JsonArray Reasons => Seed["device_remove_reasons"]!.AsArray();
 
     /// <summary>host:port of the HTTPS media address, once the server listens.</summary>

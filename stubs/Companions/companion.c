@@ -1,7 +1,7 @@
 /* Stand-in for the companion programs the app starts (the video player, the PDF viewer, the live
  * class client): connects to the app's named pipe (on Linux the Unix socket
  * $TMPDIR/CoreFxPipe_<name>), reads the one line the app sends, appends it to received.log beside
- * the program, checks that every absolute path among its "|#|#|"-separated fields exists (writing
+ * the program, checks that every absolute path among its fields exists (writing
  * "missing: <path>" or "ok"), and stays running until killed. PIPE_NAME is set at build. */
 #include <errno.h>
 #include <limits.h>
@@ -80,14 +80,18 @@ int main(int argc, char **argv)
     log_line(dir, line);
 
     int missing = 0;
+    /* Fields are separated by "|#|#|" (player, live class) or "#" (viewer: path#title). */
     char fields[65536];
     strcpy(fields, line);
     for (char *field = fields; field && *field;) {
-        char *next = strstr(field, "|#|#|");
+        char *next = strchr(field, '#');
         if (next) {
             *next = 0;
-            next += 5;
+            next += strspn(next + 1, "|#") + 1;
         }
+        size_t end = strlen(field);
+        while (end > 0 && field[end - 1] == '|')
+            field[--end] = 0;
         struct stat info;
         if (field[0] == '/' && stat(field, &info) != 0) {
             char note[PATH_MAX + 16];

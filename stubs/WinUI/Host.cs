@@ -18,6 +18,7 @@ public static class Host
     private static readonly ConcurrentQueue<string> answers = new();
     private static readonly List<string> lines = new();
     private static readonly List<Popup> popups = new();
+    private static readonly List<Window> windows = new();
     private static readonly TaskCompletionSource ready = new(TaskCreationOptions.RunContinuationsAsynchronously);
     private static UiLoop? loop;
     private static MauiContext? context;
@@ -31,6 +32,12 @@ public static class Host
     public static Microsoft.Maui.Controls.Application? App { get; private set; }
 
     public static Window? Window { get; private set; }
+
+    /// <summary>Every window opened, the first one included.</summary>
+    public static IReadOnlyList<Window> Windows
+    {
+        get { lock (windows) return windows.ToList(); }
+    }
 
     /// <summary>The native window the app's lifecycle callbacks received.</summary>
     public static Microsoft.UI.Xaml.Window? NativeWindow { get; private set; }
@@ -123,6 +130,7 @@ public static class Host
     {
         loop = new UiLoop();
         Essentials.Install();
+        MachineFontResolver.Install();
         DispatcherProvider.SetCurrent(new HostDispatcherProvider(loop));
         loop.Post(launch);
         loop.Run();
@@ -143,6 +151,12 @@ public static class Host
     private static Window OpenWindow(IActivationState state)
     {
         var window = (Window)((IApplication)App!).CreateWindow(state);
+        Window[] others;
+        lock (windows)
+        {
+            others = windows.ToArray();
+            windows.Add(window);
+        }
         var native = new Microsoft.UI.Xaml.Window();
         native.Closed += (_, e) =>
         {
@@ -155,6 +169,10 @@ public static class Host
         Print($"window: {native.Title}");
         Services.GetService<ILifecycleEventService>()?
             .InvokeEvents<WindowsLifecycle.OnWindowCreated>(nameof(WindowsLifecycle.OnWindowCreated), del => del(native));
+        // The new window has the focus, as on the desktop.
+        foreach (var other in others)
+            ((IWindow)other).Deactivated();
+        ((IWindow)window).Activated();
         if (window.Page is Shell shell)
         {
             shell.Handler = new StandInHandler(context!);
@@ -169,6 +187,7 @@ public static class Host
         else if (window.Page != null)
         {
             ShowPage(window.Page);
+            Print($"page: {window.Page.GetType().Name}");
         }
         return window;
     }
@@ -177,8 +196,23 @@ public static class Host
     {
         if (command == "OpenWindow" && args is Microsoft.Maui.Handlers.OpenWindowRequest request)
             OpenWindow(new ActivationState(context!, request.State ?? new PersistedState()));
+        else if (command == "CloseWindow" && args is Window window)
+            CloseWindow(window);
         else if (command == "Terminate")
             Quit();
+    }
+
+    private static void CloseWindow(Window window)
+    {
+        lock (windows)
+            windows.Remove(window);
+        ((IWindow)window).Deactivated();
+        ((IWindow)window).Destroying();
+        Print($"window closed: {window.Page?.GetType().Name}");
+        if (window == Window)
+            Quit();
+        else
+            ((IWindow)Window!).Activated();
     }
 
     private static void Quit()

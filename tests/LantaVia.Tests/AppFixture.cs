@@ -165,6 +165,18 @@ public static class Ui
         .SelectMany(b => Descendants(b).OfType<View>().Prepend(b))
         .First(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()));
 
+    /// <summary>Taps the shown view that has a tap and holds a label with the text, for the item that matches.</summary>
+    public static Task TapLabelled<TItem>(string text, Func<TItem, bool> match) => Tap(() => Shown().OfType<View>()
+        .First(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()
+            && Descendants(v).OfType<Label>().Any(l => l.Text == text)
+            && Ancestors(v).Any(a => a.BindingContext is TItem item && match(item))));
+
+    private static IEnumerable<Element> Ancestors(Element e)
+    {
+        for (var p = e; p != null; p = p.Parent)
+            yield return p;
+    }
+
     /// <summary>Taps the popup's view that shows the text.</summary>
     public static Task TapPopupText(string text) => Tap(() =>
     {
