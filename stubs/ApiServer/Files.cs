@@ -6,11 +6,11 @@ using System.Text;
 
 namespace ApiServer;
 
-internal static class Files
+public static class Files
 {
     private static readonly ConcurrentDictionary<string, byte[]> made = new();
 
-    public static void Map(WebApplication app, State state)
+    internal static void Map(WebApplication app, State state)
     {
         app.MapGet("/media/files/{name}", (HttpRequest req, string name) =>
         {

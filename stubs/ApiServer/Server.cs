@@ -39,6 +39,7 @@ public static class Server
         Map(app, state);
         Media.Map(app, state);
         Files.Map(app, state);
+        Practice.Map(app, state);
         return app;
     }
 
@@ -313,7 +314,9 @@ public static class Server
             if (state.Authorize(req, out var user) is { } denied)
                 return denied;
             var info = user!["personal_info"]!;
-            var web = state.Seed["settings"]!["external_site"]!.GetValue<string>();
+            if (info["mains_test"]?.GetValue<bool>() != true && info["prelims_test"]?.GetValue<bool>() != true)
+                return Error("Tests are not enabled for your account");
+            var web = $"https://{state.MediaHost()}/web";
             // The app reverses the decoded text and removes the user's id from it, so the id is
             // mixed into the reversed token before encoding.
             var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();

@@ -23,7 +23,7 @@ internal sealed class State(JsonObject seed, string dataDir)
 
     /// <summary>The node with "{media}" in its texts pointed at the media address.</summary>
     public JsonNode? WithMedia(JsonNode? node) =>
-        node == null ? null : JsonNode.Parse(node.ToJsonString().Replace("{media}", "https://" + MediaHost() + "/media"));
+        node == null ? null : JsonNode.Parse(node.ToJsonString().Replace("{media}", "https://" + MediaHost() + "/media").Replace("{web}", MediaHost() + "/web"));
     private readonly object gate = new();
 
     /// <summary>A seeded active device counts as active from the server's start.</summary>
@@ -215,6 +215,9 @@ internal sealed class State(JsonObject seed, string dataDir)
         if (course == null || practice == null)
             return Results.Json(new { error_description = new[] { "This course has no mains practice" }, code = "", data = new JsonObject() }, statusCode: 404);
         var model = Pick(course, "id", "title", "details", "tab_list");
+        foreach (var key in new[] { "mains_practice_max_no_of_question", "mains_practice_max_submission_per_day", "mains_practice_answer_file_size_limit_in_mb", "mains_practice_answer_file_page_count_limit" })
+            model[key] = practice[key]?.DeepClone();
+        model["mains_practice"] = true;
         model["subject_list"] = practice["subject_list"]!.DeepClone();
         model["submission_list"] = WithMedia(practice["submission_list"]);
         return Results.Json(new

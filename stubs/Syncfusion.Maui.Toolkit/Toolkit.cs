@@ -112,7 +112,7 @@ namespace Syncfusion.Maui.Toolkit.TabView
                 template = selector.SelectTemplate(item, this);
             if (template?.CreateContent() is not View view)
                 return null;
-            view.BindingContext = item;
+            BindableObject.SetInheritedBindingContext(view, item);
             return view;
         }
     }

@@ -1,3 +1,6 @@
+using LantaVia.ViewModels;
+using LantaVia.Views.CorePages.CourseDetails.TabbedDetails;
+
 namespace LantaVia.Views.CorePages.CourseDetails;
 
 public partial class CourseDetails
@@ -29,8 +32,25 @@ public partial class CourseDetails
             LiveClass = new DataTemplate(new LiveClassesTemplate().LoadDataTemplate),
             MainsTest = CreateMainsTestTemplate(),
             PrelimsTest = new DataTemplate(new PrelimsTestTemplate { root = this }.LoadDataTemplate),
-            MainsTestPractice = CreateMainTestPracticeTemplate(),
+            MainsTestPractice = CreatePracticeTabTemplate(),
             DefaultCase = new DataTemplate(() => new ContentView()),
         };
+    }
+
+    /// <summary>
+    /// The practice tab: the subjects, submissions and submit-copy button (TabbedMainsTestPractice,
+    /// its submit opening the page's popup) over the practice web view.
+    /// </summary>
+    private DataTemplate CreatePracticeTabTemplate()
+    {
+        var webView = CreateMainTestPracticeTemplate();
+        return new DataTemplate(() =>
+        {
+            var practice = new TabbedMainsTestPractice();
+            practice.OnSubmitCopyClicked += TabbedMainsTestPractice_OnSubmitCopyClicked;
+            practice.SetBinding(BindingContextProperty, new Binding(".",
+                source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(CourseDetailsViewModel))));
+            return new VerticalStackLayout { Children = { practice, (View)webView.CreateContent() } };
+        });
     }
 }
