@@ -54,7 +54,7 @@ public class LearningTests(AppFixture app)
     [Fact]
     public async Task A_failed_token_fetch_shows_nothing_to_load()
     {
-        await Ui.SignInReady(app, "9000000008");
+        await Ui.SignInReady(app, "9000000011");
         await Ui.GoTo("//MainsTest");
         await Host.WaitFor(() => Shell.Current.CurrentPage is MainsTest && Ui.Named<View>("notingToLoad").IsVisible, what: "nothing to load");
         Assert.False(await Host.InvokeAsync(() => Ui.Named<WebView>("webview").IsVisible));
