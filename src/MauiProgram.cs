@@ -123,7 +123,7 @@ public static class MauiProgram
                      .CreateLogger();
 
         // Routes Microsoft.Extensions.Logging loggers into this Serilog pipeline.
-        builder.Services.AddSerilog(logger);
+        builder.Logging.AddSerilog(logger);
 
 
         // ---------------- Register Networking Services --------------

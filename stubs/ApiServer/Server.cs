@@ -337,6 +337,26 @@ public static class Server
         api.MapPost("log-activity/", async (HttpRequest req) => state.Authorize(req, out _, devices: false) ?? state.Log("activity", await Body(req)));
         api.MapPost("record-error/", async (HttpRequest req) => state.Authorize(req, out _, devices: false) ?? state.Log("error", await Body(req)));
         api.MapPost("devices/ad/", async (HttpRequest req) => state.Authorize(req, out _, devices: false) ?? state.Log("anomaly", await Body(req)));
+
+        // A one-time upload address for the app's zipped logs; the PUT to it is kept in {data}/log-uploads.
+        var uploadTokens = new ConcurrentDictionary<string, string>();
+        api.MapPost("generate-log-presigned-url/", (HttpRequest req) =>
+        {
+            if (state.Authorize(req, out var user, devices: false) is { } denied)
+                return denied;
+            var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
+            uploadTokens[token] = user!["mobile"]!.GetValue<string>();
+            return Results.Json(new { url = $"{req.Scheme}://{req.Host}/log-uploads/{token}.zip" });
+        });
+        app.MapPut("/log-uploads/{name}", async (HttpRequest req, string name) =>
+        {
+            if (req.ContentType != "application/zip" || !uploadTokens.TryRemove(Path.GetFileNameWithoutExtension(name), out var mobile))
+                return Results.StatusCode(403);
+            var folder = Directory.CreateDirectory(Path.Combine(state.DataDir, "log-uploads")).FullName;
+            await using (var file = File.Create(Path.Combine(folder, $"{mobile}-{name}")))
+                await req.Body.CopyToAsync(file);
+            return Results.Ok();
+        });
     }
 
     internal static async Task<JsonObject> Body(HttpRequest req)

@@ -23,7 +23,7 @@ internal sealed class State(JsonObject seed, string dataDir)
 
     /// <summary>The node with "{media}" in its texts pointed at the media address.</summary>
     public JsonNode? WithMedia(JsonNode? node) =>
-        node == null ? null : JsonNode.Parse(node.ToJsonString().Replace("{media}", "https://" + MediaHost() + "/media").Replace("{web}", MediaHost() + "/web"));
+        node == null ? null : JsonNode.Parse(node.ToJsonString().Replace("{media}", "https://" + MediaHost() + "/media").Replace("{web}", MediaHost() + "/web").Replace("{mediahost}", MediaHost()));
     private readonly object gate = new();
 
     /// <summary>A seeded active device counts as active from the server's start.</summary>

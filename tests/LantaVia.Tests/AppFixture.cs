@@ -22,6 +22,7 @@ public sealed class AppFixture
         Server = ApiServer.Server.Create("http://127.0.0.1:0", "https://127.0.0.1:0", Path.Combine(AppContext.BaseDirectory, "seed.json"), ServerData);
         Server.StartAsync().Wait();
         Environment.SetEnvironmentVariable("LANTAVIA_APPDATA", AppData);
+        Environment.SetEnvironmentVariable("WMI_STANDIN_STATE", Path.Combine(root, "wmi-dns-state.txt"));
         Environment.SetEnvironmentVariable("LANTAVIA_API_URL", Server.Urls.First(u => u.StartsWith("http://")));
         var thread = new Thread(() => Microsoft.UI.Xaml.Application.Start(p => new LantaVia.WinUI.App())) { IsBackground = true, Name = "UI" };
         thread.Start();
@@ -33,6 +34,8 @@ public sealed class AppFixture
     public string ServerData { get; }
 
     public WebApplication Server { get; }
+
+    public string WmiState => Environment.GetEnvironmentVariable("WMI_STANDIN_STATE")!;
 
     public string Otp(string mobile) => File.ReadAllText(Path.Combine(ServerData, $"otp-{mobile}.txt"));
 }
@@ -176,6 +179,10 @@ public static class Ui
         for (var p = e; p != null; p = p.Parent)
             yield return p;
     }
+
+    /// <summary>A sidebar entry tapped: the shell's handler gets the entry's route.</summary>
+    public static Task Sidebar(string route) => Host.InvokeAsync(() =>
+        ((AppShell)Shell.Current).OnNavigationItemClicked(Shell.Current, new TappedEventArgs(route)));
 
     /// <summary>Taps the popup's view that shows the text.</summary>
     public static Task TapPopupText(string text) => Tap(() =>

@@ -134,8 +134,10 @@ public partial class RegisteredDevices : ContentPage
             Text = "Registered",
             TextColor = Colors.White
         };
-        // The whole item is passed as the command parameter, but no command is bound here.
+        // The whole item is passed to the page's removal command, which asks for a reason.
         registeredButton.SetBinding (Button.CommandParameterProperty, new Binding ("."));
+        registeredButton.SetBinding (Button.CommandProperty, new Binding ("ShowDeviceDeactivationWarningDialogCommand",
+            source: new RelativeBindingSource (RelativeBindingSourceMode.FindAncestorBindingContext, typeof (ViewModels.DeviceRegistrationViewModel))));
         registeredButton.Triggers.Add (Trigger (typeof (Button), "Is_registered", false, VisualElement.BackgroundColorProperty, Colors.White));
         // Unregistered devices get a disabled button.
         registeredButton.Triggers.Add (Trigger (typeof (Button), "Is_registered", false, VisualElement.IsEnabledProperty, false));
