@@ -23,6 +23,7 @@ public static class Host
     private static UiLoop? loop;
     private static MauiContext? context;
     private static string lastLocation = "";
+    private static bool closed;
 
     /// <summary>Completes once the window is open on its first page.</summary>
     public static Task Ready => ready.Task;
@@ -217,6 +218,9 @@ public static class Host
 
     private static void Quit()
     {
+        if (closed)
+            return;
+        closed = true;
         Print("app closed");
         Loop.Stop();
     }

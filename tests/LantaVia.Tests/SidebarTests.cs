@@ -134,4 +134,16 @@ public class SidebarTests(AppFixture app)
         await Host.WaitFor(() => model.RoutesList.Where(r => r.Route is "//LiveClasses" or "//MainsTest" or "//PrelimsTest" or "//Store")
             .All(r => r.IsVisible == shown), what: "the entries " + (shown ? "shown" : "hidden"));
     }
+
+    [Fact]
+    public async Task Navigating_uploads_the_logs_and_measures_the_mirror()
+    {
+        await Ui.SignInReady(app, "9000000010");
+        await Ui.GoTo("//MyAccount");
+
+        var container = Host.Services.GetRequiredService<Utils.IUserInfoContainer>();
+        await Host.WaitFor(() => container.getMirrorTestInfo()?.BestUrl?.EndsWith("/mirror-test.bin") == true, what: "the mirror measured");
+        await Host.WaitFor(() => Directory.Exists(Path.Combine(app.ServerData, "log-uploads"))
+            && Directory.GetFiles(Path.Combine(app.ServerData, "log-uploads"), "9000000010-*.zip").Length > 0, what: "the periodic log upload");
+    }
 }
