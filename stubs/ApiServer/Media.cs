@@ -15,38 +15,8 @@ public static class Media
 
     internal static void Map(WebApplication app, State state)
     {
-        app.MapPost("/api/generate-download-metadata/", async (HttpRequest req) =>
-        {
-            if (state.Authorize(req, out var user) is { } denied)
-                return denied;
-            var body = await Server.Body(req);
-            var item = state.Item(user!, body.Str("course_item_id"));
-            var data = item?["data"];
-            if (data == null || data["id"]!.GetValue<string>() != body.Str("video_id") || data["total_chunks_count"]!.GetValue<int>() == 0)
-                return Results.Json(new { error_description = new[] { "No such video" }, code = "", data = new JsonObject() }, statusCode: 404);
-            if (item!["has_expired"]?.GetValue<bool>() == true)
-                return Results.Json(new { error_description = new[] { "This video has expired" }, code = "", data = new JsonObject() }, statusCode: 400);
-
-            var videoId = data["id"]!.GetValue<string>();
-            var count = data["total_chunks_count"]!.GetValue<int>();
-            var damaged = data["damaged_chunk"]?.GetValue<int>() ?? -1;
-            var hds = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
-            issuedHds[hds] = videoId;
-            var chunks = Enumerable.Range(0, count).Select(i => $"/{videoId}/chunk-{i:D3}.enc").ToArray();
-            var metadata = new JsonObject
-            {
-                ["metadata"] = new JsonArray(chunks.Select(c => (JsonNode)c).ToArray()),
-                ["burl"] = state.MediaHost() + "/media",
-                ["hds"] = hds,
-                ["alternate_burl_list"] = new JsonArray(),
-                ["all_encrypted_chunk_hash"] = new JsonArray(Enumerable.Range(0, count)
-                    .Select(i => (JsonNode)Convert.ToHexString(SHA256.HashData(Chunk(videoId, i == damaged ? i + 1000 : i))).ToLowerInvariant()).ToArray()),
-            };
-            var clientKey = Convert.FromHexString(body.Str("p"));
-            if (data["broken_metadata"]?.GetValue<bool>() == true)
-                clientKey = OtherPublicKey();
-            return Results.Json(Encrypt(metadata.ToJsonString(), clientKey));
-        });
+        app.MapPost("/api/generate-download-metadata/", (HttpRequest req) => Metadata(req, state));
+        app.MapPost("/api/generate-video-metadata/", (HttpRequest req) => Metadata(req, state));
 
         var media = app.MapGroup("/media");
         media.MapGet("{videoId}/{chunk}", async (HttpRequest req, string videoId, string chunk) =>
@@ -63,6 +33,40 @@ public static class Media
         });
         app.MapGet("/mirror-test.bin", (HttpRequest req) =>
             req.IsHttps ? Results.Bytes(Chunk("mirror", 0), "application/octet-stream", enableRangeProcessing: true) : Results.NotFound());
+    }
+
+    /// <summary>The chunk list of a video, encrypted to the key the client sent (p).</summary>
+    private static async Task<IResult> Metadata(HttpRequest req, State state)
+    {
+        if (state.Authorize(req, out var user) is { } denied)
+            return denied;
+        var body = await Server.Body(req);
+        var item = state.Item(user!, body.Str("course_item_id"));
+        var data = item?["data"];
+        if (data == null || data["id"]!.GetValue<string>() != body.Str("video_id") || data["total_chunks_count"]!.GetValue<int>() == 0)
+            return Results.Json(new { error_description = new[] { "No such video" }, code = "", data = new JsonObject() }, statusCode: 404);
+        if (item!["has_expired"]?.GetValue<bool>() == true)
+            return Results.Json(new { error_description = new[] { "This video has expired" }, code = "", data = new JsonObject() }, statusCode: 400);
+
+        var videoId = data["id"]!.GetValue<string>();
+        var count = data["total_chunks_count"]!.GetValue<int>();
+        var damaged = data["damaged_chunk"]?.GetValue<int>() ?? -1;
+        var hds = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
+        issuedHds[hds] = videoId;
+        var chunks = Enumerable.Range(0, count).Select(i => $"/{videoId}/chunk-{i:D3}.enc").ToArray();
+        var metadata = new JsonObject
+        {
+            ["metadata"] = new JsonArray(chunks.Select(c => (JsonNode)c).ToArray()),
+            ["burl"] = state.MediaHost() + "/media",
+            ["hds"] = hds,
+            ["alternate_burl_list"] = new JsonArray(),
+            ["all_encrypted_chunk_hash"] = new JsonArray(Enumerable.Range(0, count)
+                .Select(i => (JsonNode)Convert.ToHexString(SHA256.HashData(Chunk(videoId, i == damaged ? i + 1000 : i))).ToLowerInvariant()).ToArray()),
+        };
+        var clientKey = Convert.FromHexString(body.Str("p"));
+        if (data["broken_metadata"]?.GetValue<bool>() == true)
+            clientKey = OtherPublicKey();
+        return Results.Json(Encrypt(metadata.ToJsonString(), clientKey));
     }
 
     /// <summary>A chunk's bytes: the video's encrypted stream, the same on every request.</summary>

@@ -348,6 +348,27 @@ public static class Server
             uploadTokens[token] = user!["mobile"]!.GetValue<string>();
             return Results.Json(new { url = $"{req.Scheme}://{req.Host}/log-uploads/{token}.zip" });
         });
+        // A one-time upload address for a course file (only an unused method of the app asks for it).
+        api.MapPost("generate-presigned-url/", async (HttpRequest req) =>
+        {
+            if (state.Authorize(req, out var user) is { } denied)
+                return denied;
+            var name = Path.GetFileName((await Body(req)).Str("file_name"));
+            if (name.Length == 0)
+                return Error("A file name is needed");
+            var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
+            uploadTokens[token] = user!["mobile"]!.GetValue<string>();
+            return Results.Json(new { url = $"{req.Scheme}://{req.Host}/uploads/{token}/{name}" });
+        });
+        app.MapPut("/uploads/{token}/{name}", async (HttpRequest req, string token, string name) =>
+        {
+            if (!uploadTokens.TryRemove(token, out var mobile))
+                return Results.StatusCode(403);
+            var folder = Directory.CreateDirectory(Path.Combine(state.DataDir, "uploads", mobile)).FullName;
+            await using (var file = File.Create(Path.Combine(folder, Path.GetFileName(name))))
+                await req.Body.CopyToAsync(file);
+            return Results.Ok();
+        });
         app.MapPut("/log-uploads/{name}", async (HttpRequest req, string name) =>
         {
             if (req.ContentType != "application/zip" || !uploadTokens.TryRemove(Path.GetFileNameWithoutExtension(name), out var mobile))

@@ -72,12 +72,6 @@ namespace CommunityToolkit.Maui.Views
 
         public void Close(object? result = null) => Finish(result, false);
 
-        public Task CloseAsync(object? result = null, CancellationToken token = default)
-        {
-            Close(result);
-            return Task.CompletedTask;
-        }
-
         /// <summary>What a tap outside the popup does: closes it when it allows that.</summary>
         public void DismissByTappingOutside()
         {

@@ -1,7 +1,6 @@
 // Stand-in for CommunityToolkit.Maui v1 (not served): the builder extensions, TouchBehavior,
 // StateContainer / StateView and FileSaver, with the members the app's XAML and code use.
 using System.Collections.ObjectModel;
-using System.Windows.Input;
 
 namespace CommunityToolkit.Maui
 {
@@ -21,11 +20,9 @@ namespace CommunityToolkit.Maui.Markup
 
 namespace CommunityToolkit.Maui.Behaviors
 {
-    /// <summary>Colours and animation settings for touch states; a tap runs Command.</summary>
+    /// <summary>Colours and animation settings of an element's touch states (no touch input here).</summary>
     public class TouchBehavior : Behavior<VisualElement>
     {
-        public static readonly BindableProperty CommandProperty = Create(nameof(Command), typeof(ICommand));
-        public static readonly BindableProperty CommandParameterProperty = Create(nameof(CommandParameter), typeof(object));
         public static readonly BindableProperty DefaultBackgroundColorProperty = Create(nameof(DefaultBackgroundColor), typeof(Color));
         public static readonly BindableProperty PressedBackgroundColorProperty = Create(nameof(PressedBackgroundColor), typeof(Color));
         public static readonly BindableProperty HoveredBackgroundColorProperty = Create(nameof(HoveredBackgroundColor), typeof(Color));
@@ -34,8 +31,6 @@ namespace CommunityToolkit.Maui.Behaviors
         public static readonly BindableProperty DefaultAnimationEasingProperty = Create(nameof(DefaultAnimationEasing), typeof(Easing));
         public static readonly BindableProperty PressedAnimationEasingProperty = Create(nameof(PressedAnimationEasing), typeof(Easing));
 
-        public ICommand? Command { get => (ICommand?)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
-        public object? CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
         public Color? DefaultBackgroundColor { get => (Color?)GetValue(DefaultBackgroundColorProperty); set => SetValue(DefaultBackgroundColorProperty, value); }
         public Color? PressedBackgroundColor { get => (Color?)GetValue(PressedBackgroundColorProperty); set => SetValue(PressedBackgroundColorProperty, value); }
         public Color? HoveredBackgroundColor { get => (Color?)GetValue(HoveredBackgroundColorProperty); set => SetValue(HoveredBackgroundColorProperty, value); }
@@ -43,33 +38,6 @@ namespace CommunityToolkit.Maui.Behaviors
         public int PressedAnimationDuration { get => (int)GetValue(PressedAnimationDurationProperty); set => SetValue(PressedAnimationDurationProperty, value); }
         public Easing? DefaultAnimationEasing { get => (Easing?)GetValue(DefaultAnimationEasingProperty); set => SetValue(DefaultAnimationEasingProperty, value); }
         public Easing? PressedAnimationEasing { get => (Easing?)GetValue(PressedAnimationEasingProperty); set => SetValue(PressedAnimationEasingProperty, value); }
-
-        private VisualElement? element;
-
-        /// <summary>Inherit the element's BindingContext so bound commands resolve, as the real behavior does.</summary>
-        protected override void OnAttachedTo(VisualElement bindable)
-        {
-            base.OnAttachedTo(bindable);
-            element = bindable;
-            BindingContext = bindable.BindingContext;
-            bindable.BindingContextChanged += OnElementBindingContextChanged;
-        }
-
-        protected override void OnDetachingFrom(VisualElement bindable)
-        {
-            bindable.BindingContextChanged -= OnElementBindingContextChanged;
-            element = null;
-            base.OnDetachingFrom(bindable);
-        }
-
-        /// <summary>A completed tap: runs Command with CommandParameter when it can execute.</summary>
-        public void Tap()
-        {
-            if (Command?.CanExecute(CommandParameter) == true)
-                Command.Execute(CommandParameter);
-        }
-
-        private void OnElementBindingContextChanged(object? sender, EventArgs e) => BindingContext = element?.BindingContext;
 
         private static BindableProperty Create(string name, Type type) => BindableProperty.Create(name, type, typeof(TouchBehavior));
     }
@@ -134,35 +102,13 @@ namespace CommunityToolkit.Maui.Layouts
 
 namespace CommunityToolkit.Maui.Storage
 {
-    public record FileSaverResult(string? FilePath, Exception? Exception)
-    {
-        public bool IsSuccessful => Exception == null;
-    }
-
     public interface IFileSaver
     {
-        Task<FileSaverResult> SaveAsync(string initialPath, string fileName, Stream stream, CancellationToken cancellationToken = default);
     }
 
-    /// <summary>Saves into the given folder under the given name (no dialog here).</summary>
+    /// <summary>The file saver the app registers (nothing in the app saves through it).</summary>
     public sealed class FileSaver : IFileSaver
     {
         public static IFileSaver Default { get; } = new FileSaver();
-
-        public async Task<FileSaverResult> SaveAsync(string initialPath, string fileName, Stream stream, CancellationToken cancellationToken = default)
-        {
-            try
-            {
-                Directory.CreateDirectory(initialPath);
-                var path = Path.Combine(initialPath, fileName);
-                await using var file = File.Create(path);
-                await stream.CopyToAsync(file, cancellationToken);
-                return new FileSaverResult(path, null);
-            }
-            catch (Exception e)
-            {
-                return new FileSaverResult(null, e);
-            }
-        }
     }
 }

@@ -68,7 +68,6 @@ public class DownloadService : IDisposable
 
     public event EventHandler<DownloadStartedEventArgs>? DownloadStarted;
     public event EventHandler<DownloadProgressChangedEventArgs>? ChunkDownloadProgressChanged;
-    public event EventHandler<DownloadProgressChangedEventArgs>? DownloadProgressChanged;
     public event EventHandler<AsyncCompletedEventArgs>? DownloadFileCompleted;
 
     public async Task DownloadFileTaskAsync(string address, string fileName)
@@ -94,7 +93,6 @@ public class DownloadService : IDisposable
                 received += read;
                 var args = new DownloadProgressChangedEventArgs(received, total > 0 ? total : received);
                 ChunkDownloadProgressChanged?.Invoke(this, args);
-                DownloadProgressChanged?.Invoke(this, args);
             }
             Status = DownloadStatus.Completed;
             DownloadFileCompleted?.Invoke(this, new AsyncCompletedEventArgs(null, false, null));
