@@ -44,9 +44,9 @@ public static class Media
         var item = state.Item(user!, body.Str("course_item_id"));
         var data = item?["data"];
         if (data == null || data["id"]!.GetValue<string>() != body.Str("video_id") || data["total_chunks_count"]!.GetValue<int>() == 0)
-            return Results.Json(new { error_description = new[] { "No such video" }, code = "", data = new JsonObject() }, statusCode: 404);
+            return Server.Error("No such video", status: 404);
         if (item!["has_expired"]?.GetValue<bool>() == true)
-            return Results.Json(new { error_description = new[] { "This video has expired" }, code = "", data = new JsonObject() }, statusCode: 400);
+            return Server.Error("This video has expired");
 
         var videoId = data["id"]!.GetValue<string>();
         var count = data["total_chunks_count"]!.GetValue<int>();

@@ -88,6 +88,5 @@ internal static class Practice
             : Results.NotFound());
     }
 
-    private static IResult Fail(string message) =>
-        Results.Json(new { error_description = new[] { message }, code = "", data = new JsonObject() }, statusCode: 400);
+    private static IResult Fail(string message) => Server.Error(message);
 }

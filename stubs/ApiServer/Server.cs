@@ -43,7 +43,8 @@ public static class Server
         return app;
     }
 
-    private static IResult Error(string message, string code = "", JsonObject? data = null, int status = 400) =>
+    /// <summary>The error answer the app reads: {error_description: [message], code, data}.</summary>
+    internal static IResult Error(string message, string code = "", JsonObject? data = null, int status = 400) =>
         Results.Json(new { error_description = new[] { message }, code, data = data ?? new JsonObject() }, statusCode: status);
 
     private static IResult Success(object success) => Results.Json(new { success });

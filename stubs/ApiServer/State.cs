@@ -49,7 +49,7 @@ internal sealed class State(JsonObject seed, string dataDir)
         Seed["users"]!.AsArray().FirstOrDefault(u => u!["mobile"]!.GetValue<string>() == mobile)?.AsObject();
 
     private static IResult Fail(string message, string code, JsonObject? data = null, int status = 412) =>
-        Results.Json(new { error_description = new[] { message }, code, data = data ?? new JsonObject() }, statusCode: status);
+        Server.Error(message, code, data, status);
 
     /// <summary>
     /// Null when the request may go on; else the refusal. With devices, the account and device
@@ -181,7 +181,7 @@ internal sealed class State(JsonObject seed, string dataDir)
         var course = CoursesOf(user!).FirstOrDefault(c => c["id"]!.GetValue<string>() == courseId);
         var items = course?["items"]!.AsObject();
         if (course == null || !items!.ContainsKey(folderId ?? ""))
-            return Results.Json(new { error_description = new[] { "No such course or folder" }, code = "", data = new JsonObject() }, statusCode: 404);
+            return Server.Error("No such course or folder", status: 404);
         var crumbs = new List<JsonNode>();
         for (var folder = folderId; !string.IsNullOrEmpty(folder);)
         {
@@ -213,7 +213,7 @@ internal sealed class State(JsonObject seed, string dataDir)
         var course = CoursesOf(user!).FirstOrDefault(c => c["id"]!.GetValue<string>() == courseId);
         var practice = course?["mains_practice"];
         if (course == null || practice == null)
-            return Results.Json(new { error_description = new[] { "This course has no mains practice" }, code = "", data = new JsonObject() }, statusCode: 404);
+            return Server.Error("This course has no mains practice", status: 404);
         var model = Pick(course, "id", "title", "details", "tab_list");
         foreach (var key in new[] { "mains_practice_max_no_of_question", "mains_practice_max_submission_per_day", "mains_practice_answer_file_size_limit_in_mb", "mains_practice_answer_file_page_count_limit" })
             model[key] = practice[key]?.DeepClone();
