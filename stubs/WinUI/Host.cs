@@ -18,7 +18,6 @@ public static class Host
     private static readonly ConcurrentQueue<string> answers = new();
     private static readonly List<string> lines = new();
     private static readonly List<Popup> popups = new();
-    private static readonly List<Window> windows = new();
     private static readonly TaskCompletionSource ready = new(TaskCreationOptions.RunContinuationsAsynchronously);
     private static UiLoop? loop;
     private static MauiContext? context;
@@ -34,11 +33,8 @@ public static class Host
 
     public static Window? Window { get; private set; }
 
-    /// <summary>Every window opened, the first one included.</summary>
-    public static IReadOnlyList<Window> Windows
-    {
-        get { lock (windows) return windows.ToList(); }
-    }
+    /// <summary>The app's open windows, the first one included.</summary>
+    public static IReadOnlyList<Window> Windows => App?.Windows.ToList() ?? [];
 
     /// <summary>The native window the app's lifecycle callbacks received.</summary>
     public static Microsoft.UI.Xaml.Window? NativeWindow { get; private set; }
@@ -152,12 +148,7 @@ public static class Host
     private static Window OpenWindow(IActivationState state)
     {
         var window = (Window)((IApplication)App!).CreateWindow(state);
-        Window[] others;
-        lock (windows)
-        {
-            others = windows.ToArray();
-            windows.Add(window);
-        }
+        var others = App.Windows.Where(w => w != window).ToArray();
         var native = new Microsoft.UI.Xaml.Window();
         native.Closed += (_, e) =>
         {
@@ -205,8 +196,6 @@ public static class Host
 
     private static void CloseWindow(Window window)
     {
-        lock (windows)
-            windows.Remove(window);
         ((IWindow)window).Deactivated();
         ((IWindow)window).Destroying();
         Print($"window closed: {window.Page?.GetType().Name}");
