@@ -101,6 +101,9 @@ public class SidebarTests(AppFixture app)
     public async Task Logs_are_zipped_with_the_system_summary_and_uploaded()
     {
         await Ui.SignInReady(app, Mobile);
+        // The upload that sign-in's navigation starts names its zip by the same second: let it end first.
+        await Host.WaitFor(() => SecureStorage.Default.GetAsync("lastLogSentTime").Result != null, what: "the periodic upload");
+        await Task.Delay(1000);
         var start = Host.Lines.Count;
         await Ui.Sidebar("//UploadLogs");
         await Ui.WaitForLine("alert: Information: Upload file successful", start);
