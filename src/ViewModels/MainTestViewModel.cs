@@ -30,9 +30,7 @@ public partial class MainTestViewModel : ObservableObject
         if (externalAuthToken?.At == null || data.Status != Status.Success)
             return false;
 
-        var decodedExternalToken = PrelimsTestViewModel.UrlSafeBase64Decode(externalAuthToken.At);
-        var cleanedToken = decodedExternalToken.Replace(userInfoContainer.getUserInfo()?.personal_info?.id ?? "", "");
-        userInfoContainer.updateExternalToken(new string(cleanedToken.Reverse().ToArray()));
+        PrelimsTestViewModel.StoreExternalToken(userInfoContainer, externalAuthToken.At);
 
         var listUrl = externalAuthToken.Mains_test_series_list_url;
         if (listUrl == null || listUrl.Length <= 10 || externalAuthToken.Login_web_url == null)
