@@ -24,6 +24,19 @@ public class UniqueIdHelper
         return uuid;
     }
 
+    /// <summary>
+    /// The id this PC presents, chosen in order by the storage flags: motherboard serial, then
+    /// processor id, then the stored UUID.
+    /// </summary>
+    public async Task<string> GetDeviceId(ISmallDataStorage storage)
+    {
+        if (await storage.doesMoterboardIdWork())
+            return GetMotherboardSerialNumber();
+        if (await storage.doesProcessorIdWork())
+            return GetProcessorId();
+        return await getUUIDInLast(storage);
+    }
+
     /// <summary>The motherboard serial when there is one, else the processor id.</summary>
     public string GetUniqueID()
     {

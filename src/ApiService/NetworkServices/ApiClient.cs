@@ -36,15 +36,7 @@ public static class ApiClient
             if (!string.IsNullOrEmpty(token))
                 request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
 
-            // Same order as device registration: motherboard serial, processor id, stored UUID.
-            string deviceId;
-            if (await storage.doesMoterboardIdWork())
-                deviceId = uniqueIdHelper.GetMotherboardSerialNumber();
-            else if (await storage.doesProcessorIdWork())
-                deviceId = uniqueIdHelper.GetProcessorId();
-            else
-                deviceId = await uniqueIdHelper.getUUIDInLast(storage);
-            request.Headers.TryAddWithoutValidation(DeviceIdHeader, deviceId);
+            request.Headers.TryAddWithoutValidation(DeviceIdHeader, await uniqueIdHelper.GetDeviceId(storage));
             request.Headers.TryAddWithoutValidation(AppVersionHeader, AppInfo.Current.VersionString);
 
             return await base.SendAsync(request, cancellationToken);
