@@ -101,12 +101,18 @@ public class SidebarTests(AppFixture app)
     public async Task Logs_are_zipped_with_the_system_summary_and_uploaded()
     {
         await Ui.SignInReady(app, Mobile);
-        // The upload that sign-in's navigation starts names its zip by the same second: let it end first.
-        await Host.WaitFor(() => SecureStorage.Default.GetAsync("lastLogSentTime").Result != null, what: "the periodic upload");
-        await Task.Delay(1000);
-        var start = Host.Lines.Count;
-        await Ui.Sidebar("//UploadLogs");
-        await Ui.WaitForLine("alert: Information: Upload file successful", start);
+        // The periodic uploads that navigation starts name their zips by the same second and may
+        // take this one's file: the app then shows a failure, and a later second is tried.
+        var uploaded = false;
+        for (var attempt = 1; !uploaded && attempt <= 5; attempt++)
+        {
+            var start = Host.Lines.Count;
+            await Ui.Sidebar("//UploadLogs");
+            await Host.WaitFor(() => Host.Lines.Skip(start).Any(l => l.StartsWith("alert: Information:") || l.StartsWith("alert: Error:")), what: "the upload's answer");
+            uploaded = Host.Lines.Skip(start).Any(l => l.Contains("alert: Information: Upload file successful"));
+            if (!uploaded) await Task.Delay(1100);
+        }
+        Assert.True(uploaded, string.Join("\n", Host.Lines.TakeLast(30)));
 
         var zip = Directory.GetFiles(Path.Combine(app.ServerData, "log-uploads"), Mobile + "-*.zip")
             .OrderBy(File.GetLastWriteTimeUtc).Last();
