@@ -52,14 +52,16 @@ public static class Host
         get { lock (lines) return lines.ToList(); }
     }
 
-    /// <summary>Queues answers, taken in order by alerts, prompts, action sheets, file pickers and dialogs.</summary>
+    /// <summary>Queues answers, taken in order by alerts, prompts, action sheets, file pickers and dialogs;
+    /// an alert takes the next one only when it names one of its buttons.</summary>
     public static void QueueAnswers(params string[] values)
     {
         foreach (var value in values)
             answers.Enqueue(value);
     }
 
-    public static string? TakeAnswer() => answers.TryDequeue(out var answer) ? answer : null;
+    public static string? TakeAnswer(Func<string, bool>? fits = null) =>
+        (fits == null || answers.TryPeek(out var next) && fits(next)) && answers.TryDequeue(out var answer) ? answer : null;
 
     public static void Print(string line)
     {
@@ -265,8 +267,8 @@ public static class Host
 
     internal static Task<bool> Alert(Page page, AlertArguments args)
     {
-        var answer = TakeAnswer();
-        var result = answer == null ? args.Accept != null : answer == args.Accept || (answer != args.Cancel && args.Accept != null);
+        var answer = TakeAnswer(a => a == args.Accept || a == args.Cancel);
+        var result = answer == null ? args.Accept != null : answer == args.Accept;
         Print($"alert: {args.Title}: {args.Message} [{args.Accept}/{args.Cancel}] -> {(result ? args.Accept : args.Cancel)}");
         return Task.FromResult(result);
     }
