@@ -84,8 +84,8 @@ public class VideoTests(AppFixture app)
 
         await Host.WaitFor(() => File.Exists(Path.Combine(app.ServerData, "error.log"))
             && File.ReadAllText(Path.Combine(app.ServerData, "error.log")).Contains("Hash mismatch for /vd6/chunk-001.enc"), what: "the hash mismatch report");
+        await Host.WaitFor(() => File.Exists(Path.Combine(Chunks("c3", "v6"), "chunk-000.enc")), what: "chunk-000, fetched beside it");
         Assert.False(File.Exists(Path.Combine(Chunks("c3", "v6"), "chunk-001.enc")));
-        Assert.True(File.Exists(Path.Combine(Chunks("c3", "v6"), "chunk-000.enc")));
     }
 
     [Fact]
