@@ -62,9 +62,7 @@ public class StudyMaterialTests(AppFixture app)
         await Host.InvokeAsync(Utils.GenericUtils.CloseChildProcesses);
 
         await Ui.TapLabelled("Clear Local Data", Item("s1"));
-        await Host.WaitFor(() => !IsDownloaded(course, "s1"), what: "the syllabus deleted");
-        Assert.False(File.Exists(Processed("c1", "sf1")));
-        Assert.False(File.Exists(Downloaded("c1", "sf1")));
+        await Host.WaitFor(() => !IsDownloaded(course, "s1") && !File.Exists(Processed("c1", "sf1")) && !File.Exists(Downloaded("c1", "sf1")), what: "the syllabus deleted");
     }
 
     [Fact]

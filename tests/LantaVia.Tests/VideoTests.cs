@@ -48,8 +48,8 @@ public class VideoTests(AppFixture app)
 
         await Ui.TapOn<DeleteButton>("v1");
         await WaitForDownloaded(course, "v1", false);
-        Assert.False(Directory.Exists(Chunks("c1", "v1")) && Directory.GetFiles(Chunks("c1", "v1")).Length > 0);
         await Host.WaitFor(() => File.ReadAllText(Path.Combine(app.ServerData, "activity.log")).Contains("VIDEO_DELETE"), what: "VIDEO_DELETE");
+        Assert.False(Directory.Exists(Chunks("c1", "v1")) && Directory.GetFiles(Chunks("c1", "v1")).Length > 0);
     }
 
     [Fact]
