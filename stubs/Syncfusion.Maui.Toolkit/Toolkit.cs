@@ -1,7 +1,8 @@
 // Stand-in for Syncfusion.Maui.Toolkit (not served): ConfigureSyncfusionToolkit, the theme
 // dictionary App.xaml merges, and SfTabView for the course page: a header per item of ItemsSource
 // (HeaderItemTemplate) over the selected item's content (ContentItemTemplate, which may be a
-// DataTemplateSelector).
+// DataTemplateSelector). Each header and the content sit in a holder whose binding context is
+// their tab item, so a view takes its item unless it binds its own context.
 using System.Collections;
 using System.Collections.Specialized;
 
@@ -90,7 +91,7 @@ namespace Syncfusion.Maui.Toolkit.TabView
                 for (var i = 0; i < items.Count; i++)
                 {
                     var index = i;
-                    var header = Create(HeaderItemTemplate, items[i]) ?? new Label { Text = items[i]?.ToString() };
+                    var header = new ContentView { BindingContext = items[i], Content = Create(HeaderItemTemplate, items[i]) ?? new Label { Text = items[i]?.ToString() } };
                     var tap = new TapGestureRecognizer();
                     tap.Tapped += (_, _) => SelectedIndex = index;
                     header.GestureRecognizers.Add(tap);
@@ -103,17 +104,16 @@ namespace Syncfusion.Maui.Toolkit.TabView
         {
             var items = ItemsSource;
             var index = (int)SelectedIndex;
-            content.Content = items != null && index >= 0 && index < items.Count ? Create(ContentItemTemplate, items[index]) : null;
+            var item = items != null && index >= 0 && index < items.Count ? items[index] : null;
+            content.BindingContext = item;
+            content.Content = item != null ? Create(ContentItemTemplate, item) : null;
         }
 
         private View? Create(DataTemplate? template, object? item)
         {
             if (template is DataTemplateSelector selector)
                 template = selector.SelectTemplate(item, this);
-            if (template?.CreateContent() is not View view)
-                return null;
-            BindableObject.SetInheritedBindingContext(view, item);
-            return view;
+            return template?.CreateContent() as View;
         }
     }
 }

@@ -174,6 +174,9 @@ public static class Ui
             && Descendants(v).OfType<Label>().Any(l => l.Text == text)
             && Ancestors(v).Any(a => a.BindingContext is TItem item && match(item))));
 
+    /// <summary>Whether a person sees the view: it and every view around it are visible.</summary>
+    public static bool Visible(Element e) => Ancestors(e).OfType<VisualElement>().All(v => v.IsVisible);
+
     private static IEnumerable<Element> Ancestors(Element e)
     {
         for (var p = e; p != null; p = p.Parent)

@@ -53,7 +53,9 @@ public class CourseTests(AppFixture app)
         await Ui.SignInReady(app, "9000000009");
         await Ui.GoTo("CourseDetails", new Dictionary<string, object> { ["ItemId"] = "c1" });
         var course = await WaitForCourse("Foundation Course", 5);
-        Assert.Equal(["Course Content", "Live Classes", "Mains Test", "Prelims Test"], course.CoursTabList!.Select(t => t.Title));
+        Assert.Equal(["Course Content", "Live Classes", "Mains Test", "Prelims Test"], await Host.InvokeAsync(() =>
+            Ui.Descendants(Ui.Named<Syncfusion.Maui.Toolkit.TabView.SfTabView>("MainTabView")).OfType<Label>().Where(Ui.Visible).Take(4).Select(l => l.Text)));
+        Task<string[]> ShownTexts() => Host.InvokeAsync(() => Ui.Shown().OfType<Label>().Where(Ui.Visible).Select(l => l.Text).ToArray());
 
         Task OpenFolder(string name) => Ui.TapItem<CourseFolderItem>(item => item.Item_type == "FOLDER" && item.Folder_name == name);
         async Task WaitForList(params string[] names) => await Host.WaitFor(
@@ -61,6 +63,10 @@ public class CourseTests(AppFixture app)
 
         await OpenFolder("Polity");
         await WaitForList("Lectures", "The Constitution");
+        var shown = await ShownTexts();
+        Assert.Contains("Lectures", shown);
+        Assert.Contains("The Constitution", shown);
+        Assert.DoesNotContain("Introduction", shown);
         await OpenFolder("Lectures");
         await WaitForList("Constitution Notes");
         Assert.Equal(["Foundation Course", "Polity", "Lectures"], course.Breadcrumbs.Select(b => b.Folder_name));
