@@ -265,6 +265,11 @@ public static class HttpExtenstions
             return true;
         }
 
+        else if (errorString?.Contains("D0006") ?? false)
+        {
+            return true;
+        }
+
         else if (errorString?.Contains("S0004") ?? false)
         {
             return true;

@@ -83,7 +83,21 @@ public class LiveClassLauncher
         var allProcesses = Process.GetProcesses();
         var newFiltered = allProcesses.Where(e => e.ProcessName.Contains(AppConstants.LIVE_CLASS_NAME)).ToArray();
         var isStarted = newFiltered.Any(e => e.ProcessName.Contains(AppConstants.LIVE_CLASS_NAME));
-        string deviceId = await _uniqueIdHelper.GetDeviceId(_storage);
+        string deviceId = "";
+        // Device id source order is motherboard serial, then processor id, then the stored UUID
+        // fallback.
+        if (await _storage.doesMoterboardIdWork())
+        {
+            deviceId = _uniqueIdHelper.GetMotherboardSerialNumber();
+        }
+        else if (await _storage.doesProcessorIdWork())
+        {
+            deviceId = _uniqueIdHelper.GetProcessorId();
+        }
+        else
+        {
+            deviceId = await _uniqueIdHelper.getUUIDInLast(_storage);
+        }
         if (isStarted)
         {
             ForceQuitLiveClass();

@@ -157,7 +157,22 @@ public class PlayerLauncher
                 return false;
             }
 
-            string deviceId = await uniqueIdHelper.GetDeviceId(storage);
+            string deviceId = "";
+            
+            // The device identity is chosen in order: motherboard serial, then processor id, then
+            // a stored UUID. The flags from storage decide which source is used.
+            if (await storage.doesMoterboardIdWork())
+            {
+                deviceId = uniqueIdHelper.GetMotherboardSerialNumber();
+            }
+            else if(await storage.doesProcessorIdWork())
+            {
+                deviceId = uniqueIdHelper.GetProcessorId();
+            }
+            else
+            {
+                deviceId = await uniqueIdHelper.getUUIDInLast(storage);
+            }
 
             launcher = new ProcessLauncher();
 

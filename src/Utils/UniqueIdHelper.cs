@@ -37,13 +37,6 @@ public class UniqueIdHelper
         return await getUUIDInLast(storage);
     }
 
-    /// <summary>The motherboard serial when there is one, else the processor id.</summary>
-    public string GetUniqueID()
-    {
-        var serial = GetMotherboardSerialNumber();
-        return string.IsNullOrWhiteSpace(serial) ? GetProcessorId() : serial;
-    }
-
     private static string ReadWmi(string query, string property)
     {
         try

@@ -130,7 +130,20 @@ public partial class DeviceRegistrationViewModel : ObservableObject
             return false;
         }
 
-        var deviceid = await uniqueIdHelper.GetDeviceId(storage);
+        var deviceid = "";
+
+        if (await storage.doesMoterboardIdWork())
+        {
+            deviceid = uniqueIdHelper.GetMotherboardSerialNumber();
+        }
+        else if (await storage.doesProcessorIdWork())
+        {
+            deviceid = uniqueIdHelper.GetProcessorId();
+        }
+        else
+        {
+            deviceid = await uniqueIdHelper.getUUIDInLast(storage);
+        }
 
         var model = new RegisterDeviceModel(DeviceName ?? "Windows Device", deviceid);
 

@@ -30,7 +30,10 @@ public partial class MainTestViewModel : ObservableObject
         if (externalAuthToken?.At == null || data.Status != Status.Success)
             return false;
 
-        PrelimsTestViewModel.StoreExternalToken(userInfoContainer, externalAuthToken.At);
+        // The same steps as the prelims token: decoded, the user's id removed, the rest reversed.
+        var cleanedToken = PrelimsTestViewModel.UrlSafeBase64Decode(externalAuthToken.At)
+            .Replace(userInfoContainer.getUserInfo()?.personal_info?.id ?? "", "");
+        userInfoContainer.updateExternalToken(new string(cleanedToken.Reverse().ToArray()));
 
         var listUrl = externalAuthToken.Mains_test_series_list_url;
         if (listUrl == null || listUrl.Length <= 10 || externalAuthToken.Login_web_url == null)

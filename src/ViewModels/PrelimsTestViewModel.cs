@@ -32,7 +32,15 @@ namespace LantaVia.ViewModels
 
             if (externalAuthToken != null && externalAuthToken.At != null && data.Status == Status.Success  )
             {
-                StoreExternalToken(userInfoContainer, externalAuthToken.At);
+                // The token is decoded, every occurrence of the user's id is removed, and the rest
+                // is reversed; these steps must stay in this order.
+                var decodedExternalToken = UrlSafeBase64Decode(externalAuthToken.At);
+                // With no stored user or id, the replacement string is empty, so this step is
+                // skipped.
+                var cleanedToken = decodedExternalToken.Replace(userInfoContainer.getUserInfo()?.personal_info?.id ?? "","");
+                var reversedString = String.Concat(cleanedToken.Reverse()).ToCharArray();
+                var finaleToken = new string(reversedString);
+                userInfoContainer.updateExternalToken(finaleToken);
                 // The token is saved even when the URLs are missing or the list URL has 10
                 // characters or fewer, in which case the method still returns false.
                 if(externalAuthToken?.Prelims_test_series_list_url != null && externalAuthToken?.Prelims_test_series_list_url?.Length > 10 && externalAuthToken?.Login_web_url != null)
@@ -53,20 +61,6 @@ namespace LantaVia.ViewModels
 
 
         }
-        /// <summary>Stores the external site's token that the API's "at" value carries.</summary>
-        public static void StoreExternalToken(IUserInfoContainer userInfoContainer, string at)
-        {
-            // The token is decoded, every occurrence of the user's id is removed, and the rest
-            // is reversed; these steps must stay in this order.
-            var decodedExternalToken = UrlSafeBase64Decode(at);
-            // With no stored user or id, the replacement string is empty, so this step is
-            // skipped.
-            var cleanedToken = decodedExternalToken.Replace(userInfoContainer.getUserInfo()?.personal_info?.id ?? "","");
-            var reversedString = String.Concat(cleanedToken.Reverse()).ToCharArray();
-            var finaleToken = new string(reversedString);
-            userInfoContainer.updateExternalToken(finaleToken);
-        }
-
         public static string UrlSafeBase64Decode(string encoded)
         {
             // Replace URL-safe characters and restore padding

@@ -98,6 +98,7 @@ public class DeviceTests(AppFixture app)
     [Fact]
     public async Task A_missing_name_and_email_are_asked_for_then_sent()
     {
+        var signIn = Host.Lines.Count;
         await Ui.SignIn(app, "9000000007");
         await Ui.WaitForPage<EditPersonalInfo>();
         var start = Host.Lines.Count;
@@ -107,5 +108,6 @@ public class DeviceTests(AppFixture app)
         await Ui.Click("Save");
 
         await Ui.WaitForLine("navigated: //Course -> Courses", start);
+        Assert.DoesNotContain(Host.Lines.Skip(signIn), l => l.StartsWith("alert:") && l.Contains("D0006"));
     }
 }

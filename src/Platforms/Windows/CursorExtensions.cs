@@ -9,11 +9,6 @@ public static class CursorExtensions
     public enum CursorIcon
     {
         Arrow,
-        Hand,
-        IBeam,
-        Cross,
-        Wait,
-        SizeAll,
     }
 
     /// <summary>Shows the cursor over the element's native view; nothing happens before it has one.</summary>
@@ -23,13 +18,5 @@ public static class CursorExtensions
             view.ChangeCursor(InputSystemCursor.Create(GetCursor(cursor)));
     }
 
-    private static InputSystemCursorShape GetCursor(CursorIcon cursor) => cursor switch
-    {
-        CursorIcon.Hand => InputSystemCursorShape.Hand,
-        CursorIcon.IBeam => InputSystemCursorShape.IBeam,
-        CursorIcon.Cross => InputSystemCursorShape.Cross,
-        CursorIcon.Wait => InputSystemCursorShape.Wait,
-        CursorIcon.SizeAll => InputSystemCursorShape.SizeAll,
-        _ => InputSystemCursorShape.Arrow,
-    };
+    private static InputSystemCursorShape GetCursor(CursorIcon cursor) => InputSystemCursorShape.Arrow;
 }

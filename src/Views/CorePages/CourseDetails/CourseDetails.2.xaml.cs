@@ -120,7 +120,7 @@ public partial class CourseDetails : ContentPage{
     }
 
     // Asynchronously handles a click event on a view to determine if a live class should be launched.
-    // It first checks if the triggering object is a `View` and retrieves its binding context as a `CourseFolderItem`.
+    // It first checks that the triggering object is a `View`; the live class comes as the event's `CourseFolderItem`.
     // It then retrieves the authentication token and user information,
     // creates an instance of `LiveClassLauncher`, and attempts to launch the live class.
     // Any exceptions raised during the operation are logged via `logger.LogCritical`.
@@ -128,8 +128,8 @@ public partial class CourseDetails : ContentPage{
     /// Handles a click on a view to trigger the launch of a live class.
     /// Handles occurrences of invalid binding context or state, as well as any runtime exceptions during the process.
     /// </summary>
-    /// <param name="sender">The object that triggered the click event (expected to be a View with a CourseFolderItem BindingContext).</param>
-    /// <param name="e">The event arguments associated with the click event.</param>
+    /// <param name="sender">The template view that raised the click; anything other than a View is ignored.</param>
+    /// <param name="item">The live class's course item.</param>
     private async void LiveClassJoinHorizontalCourseItemTemplate_AttendClicked(object? sender, CourseFolderItem item){
         if (sender is not View view) return;
 
