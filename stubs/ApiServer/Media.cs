@@ -16,7 +16,6 @@ public static class Media
     internal static void Map(WebApplication app, State state)
     {
         app.MapPost("/api/generate-download-metadata/", (HttpRequest req) => Metadata(req, state));
-        app.MapPost("/api/generate-video-metadata/", (HttpRequest req) => Metadata(req, state));
 
         var media = app.MapGroup("/media");
         media.MapGet("{videoId}/{chunk}", async (HttpRequest req, string videoId, string chunk) =>

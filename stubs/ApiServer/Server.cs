@@ -229,7 +229,7 @@ public static class Server
             var item = state.Item(user!, id);
             if (item == null)
                 return Error("No such item", status: 404);
-            var requests = state.ExtendRequests.GetOrAdd(id, _ => new());
+            var requests = state.ExtendRequests.GetOrAdd((user!["mobile"]!.GetValue<string>(), id), _ => new());
             (string Reason, string On)? latest = requests.Count > 0 ? requests[^1] : null;
             return Results.Json(new
             {
@@ -259,7 +259,7 @@ public static class Server
             if (item == null)
                 return Error("No such item", status: 404);
             var reason = (await Body(req)).Str("reason");
-            var requests = state.ExtendRequests.GetOrAdd(id, _ => new());
+            var requests = state.ExtendRequests.GetOrAdd((user!["mobile"]!.GetValue<string>(), id), _ => new());
             if (item["has_expired"]?.GetValue<bool>() != true || item["expiry_extend_request_allowed"]?.GetValue<bool>() != true)
                 return Error("Access to this item cannot be requested");
             if (reason.Trim().Length < 10)
@@ -321,7 +321,6 @@ public static class Server
             // The app reverses the decoded text and removes the user's id from it, so the id is
             // mixed into the reversed token before encoding.
             var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
-            state.ExternalTokens[token] = user["mobile"]!.GetValue<string>();
             var reversed = new string(token.Reverse().ToArray());
             var mixed = reversed[..8] + info["id"]!.GetValue<string>() + reversed[8..];
             var at = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(mixed)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
@@ -348,27 +347,6 @@ public static class Server
             var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
             uploadTokens[token] = user!["mobile"]!.GetValue<string>();
             return Results.Json(new { url = $"{req.Scheme}://{req.Host}/log-uploads/{token}.zip" });
-        });
-        // A one-time upload address for a course file (only an unused method of the app asks for it).
-        api.MapPost("generate-presigned-url/", async (HttpRequest req) =>
-        {
-            if (state.Authorize(req, out var user) is { } denied)
-                return denied;
-            var name = Path.GetFileName((await Body(req)).Str("file_name"));
-            if (name.Length == 0)
-                return Error("A file name is needed");
-            var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
-            uploadTokens[token] = user!["mobile"]!.GetValue<string>();
-            return Results.Json(new { url = $"{req.Scheme}://{req.Host}/uploads/{token}/{name}" });
-        });
-        app.MapPut("/uploads/{token}/{name}", async (HttpRequest req, string token, string name) =>
-        {
-            if (!uploadTokens.TryRemove(token, out var mobile))
-                return Results.StatusCode(403);
-            var folder = Directory.CreateDirectory(Path.Combine(state.DataDir, "uploads", mobile)).FullName;
-            await using (var file = File.Create(Path.Combine(folder, Path.GetFileName(name))))
-                await req.Body.CopyToAsync(file);
-            return Results.Ok();
         });
         app.MapPut("/log-uploads/{name}", async (HttpRequest req, string name) =>
         {

@@ -12,10 +12,10 @@ internal sealed class State(JsonObject seed, string dataDir)
     public string DataDir { get; } = dataDir;
     public ConcurrentDictionary<string, (string Code, DateTime Expires)> Otps { get; } = new();
     public ConcurrentDictionary<string, string> Tokens { get; } = new();
-    public ConcurrentDictionary<string, string> ExternalTokens { get; } = new();
     public ConcurrentDictionary<string, ConcurrentDictionary<string, bool>> ReadNotifications { get; } = new();
     public const int MaxExtendRequests = 3;
-    public ConcurrentDictionary<string, List<(string Reason, string On)>> ExtendRequests { get; } = new();
+    /// <summary>Access requests by learner (mobile) and item.</summary>
+    public ConcurrentDictionary<(string Mobile, string Item), List<(string Reason, string On)>> ExtendRequests { get; } = new();
     public JsonArray Reasons => Seed["device_remove_reasons"]!.AsArray();
 
     /// <summary>host:port of the HTTPS media address, once the server listens.</summary>
@@ -26,12 +26,21 @@ internal sealed class State(JsonObject seed, string dataDir)
         node == null ? null : JsonNode.Parse(node.ToJsonString().Replace("{media}", "https://" + MediaHost() + "/media").Replace("{web}", MediaHost() + "/web").Replace("{mediahost}", MediaHost()));
     private readonly object gate = new();
 
-    /// <summary>A seeded active device counts as active from the server's start.</summary>
+    /// <summary>
+    /// Each user's personal info is the seed's defaults under the user's own fields; a seeded
+    /// active device counts as active from the server's start.
+    /// </summary>
     public State Started()
     {
         foreach (var user in Seed["users"]!.AsArray())
-            if (user!["active_device_id"] != null && user["active_since"] == null)
+        {
+            var info = Seed["personal_info_defaults"]!.DeepClone().AsObject();
+            foreach (var (key, value) in user!["personal_info"]!.AsObject())
+                info[key] = value?.DeepClone();
+            user["personal_info"] = info;
+            if (user["active_device_id"] != null && user["active_since"] == null)
                 user["active_since"] = DateTime.UtcNow.ToString("O");
+        }
         return this;
     }
 
@@ -88,7 +97,11 @@ internal sealed class State(JsonObject seed, string dataDir)
             return Fail("D0005: this app is not enabled on computers for your account", "D0005");
         var deviceId = Header(req, "device-id");
         if (user["device_blocked"]?.GetValue<bool>() == true)
-            return Fail("D0003: this device is blocked", "D0003", new JsonObject { ["registered_devices"] = Registered(user) });
+            return Fail("D0003: this device is blocked", "D0003", new JsonObject
+            {
+                ["registered_devices"] = Registered(user),
+                ["device_remove_reason_list"] = Reasons.DeepClone(),
+            });
         var registered = user["devices"]!.AsArray();
         if (!registered.Any(d => d!["device_id"]!.GetValue<string>() == deviceId))
             return registered.Count >= user["max_devices"]!.GetValue<int>()

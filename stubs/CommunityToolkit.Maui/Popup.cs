@@ -16,14 +16,6 @@ namespace CommunityToolkit.Maui.Core
 
     public class PopupClosedEventArgs : EventArgs
     {
-        public PopupClosedEventArgs(object? result, bool wasDismissedByTappingOutsideOfPopup)
-        {
-            Result = result;
-            WasDismissedByTappingOutsideOfPopup = wasDismissedByTappingOutsideOfPopup;
-        }
-
-        public object? Result { get; }
-        public bool WasDismissedByTappingOutsideOfPopup { get; }
     }
 
     /// <summary>What the platform host supplies to show popups; set by the host at start.</summary>
@@ -65,18 +57,19 @@ namespace CommunityToolkit.Maui.Views
             set => SetValue(CanBeDismissedByTappingOutsideOfPopupProperty, value);
         }
 
-        public bool IsOpen { get; private set; }
+        private bool IsOpen { get; set; }
 
         public event EventHandler<PopupOpenedEventArgs>? Opened;
         public event EventHandler<PopupClosedEventArgs>? Closed;
 
-        public void Close(object? result = null) => Finish(result, false);
-
-        /// <summary>What a tap outside the popup does: closes it when it allows that.</summary>
-        public void DismissByTappingOutside()
+        public void Close(object? result = null)
         {
-            if (CanBeDismissedByTappingOutsideOfPopup)
-                Finish(null, true);
+            if (!IsOpen)
+                return;
+            IsOpen = false;
+            PopupHost.Dismissed?.Invoke(this);
+            Closed?.Invoke(this, new PopupClosedEventArgs());
+            this.result.TrySetResult(result);
         }
 
         internal Task<object?> Open(Page page)
@@ -89,16 +82,6 @@ namespace CommunityToolkit.Maui.Views
                 Opened?.Invoke(this, new PopupOpenedEventArgs());
             }
             return result.Task;
-        }
-
-        private void Finish(object? value, bool tappedOutside)
-        {
-            if (!IsOpen)
-                return;
-            IsOpen = false;
-            PopupHost.Dismissed?.Invoke(this);
-            Closed?.Invoke(this, new PopupClosedEventArgs(value, tappedOutside));
-            result.TrySetResult(value);
         }
     }
 

@@ -24,7 +24,6 @@ public class DownloadConfiguration
     public bool ParallelDownload { get; set; }
     public bool ReserveStorageSpaceBeforeStartingDownload { get; set; }
     public bool CheckDiskSizeBeforeDownload { get; set; }
-    public int BufferBlockSize { get; set; } = 64 * 1024;
 }
 
 public class DownloadStartedEventArgs : EventArgs
@@ -83,7 +82,7 @@ public class DownloadService : IDisposable
             DownloadStarted?.Invoke(this, new DownloadStartedEventArgs(fileName, total));
             await using var source = await response.Content.ReadAsStreamAsync(cancellation.Token);
             await using var target = File.Create(fileName);
-            var buffer = new byte[options.BufferBlockSize];
+            var buffer = new byte[64 * 1024];
             long received = 0;
             int read;
             while ((read = await source.ReadAsync(buffer, cancellation.Token)) > 0)

@@ -1,6 +1,6 @@
 // Stand-in for Sentry.Maui's UseSentry (not served). The options type is the served Sentry
-// package's; the options the app configures are kept in the services, and the SDK is not started:
-// no error report leaves this machine.
+// package's; the app's configuration runs on them, and the SDK is not started: no error report
+// leaves this machine.
 using Sentry;
 
 namespace Microsoft.Maui.Hosting;
@@ -11,7 +11,6 @@ public static class SentryMauiAppBuilderExtensions
     {
         var options = new SentryOptions();
         configureOptions(options);
-        builder.Services.AddSingleton(options);
         return builder;
     }
 }

@@ -23,12 +23,6 @@ namespace Syncfusion.Maui.Toolkit.Themes
 
 namespace Syncfusion.Maui.Toolkit.TabView
 {
-    public class TabSelectionChangedEventArgs : EventArgs
-    {
-        public double NewIndex { get; init; }
-        public double OldIndex { get; init; }
-    }
-
     public class SfTabView : Grid
     {
         public static readonly BindableProperty ItemsSourceProperty =
@@ -38,7 +32,7 @@ namespace Syncfusion.Maui.Toolkit.TabView
         public static readonly BindableProperty ContentItemTemplateProperty =
             BindableProperty.Create(nameof(ContentItemTemplate), typeof(DataTemplate), typeof(SfTabView), propertyChanged: (b, _, _) => ((SfTabView)b).Render());
         public static readonly BindableProperty SelectedIndexProperty =
-            BindableProperty.Create(nameof(SelectedIndex), typeof(double), typeof(SfTabView), 0d, BindingMode.TwoWay, propertyChanged: OnSelectedIndexChanged);
+            BindableProperty.Create(nameof(SelectedIndex), typeof(double), typeof(SfTabView), 0d, BindingMode.TwoWay, propertyChanged: (b, _, _) => ((SfTabView)b).ShowSelected());
 
         private readonly HorizontalStackLayout headers = new();
         private readonly ContentView content = new();
@@ -59,11 +53,6 @@ namespace Syncfusion.Maui.Toolkit.TabView
 
         public double SelectedIndex { get => (double)GetValue(SelectedIndexProperty); set => SetValue(SelectedIndexProperty, value); }
 
-        /// <summary>The view showing the selected item.</summary>
-        public View? SelectedContent => content.Content;
-
-        public event EventHandler<TabSelectionChangedEventArgs>? SelectionChanged;
-
         private static void OnItemsSourceChanged(BindableObject bindable, object? oldValue, object? newValue)
         {
             var view = (SfTabView)bindable;
@@ -72,13 +61,6 @@ namespace Syncfusion.Maui.Toolkit.TabView
             if (newValue is INotifyCollectionChanged newList)
                 newList.CollectionChanged += view.OnItemsChanged;
             view.Render();
-        }
-
-        private static void OnSelectedIndexChanged(BindableObject bindable, object? oldValue, object? newValue)
-        {
-            var view = (SfTabView)bindable;
-            view.ShowSelected();
-            view.SelectionChanged?.Invoke(view, new TabSelectionChangedEventArgs { OldIndex = (double)oldValue!, NewIndex = (double)newValue! });
         }
 
         private void OnItemsChanged(object? sender, NotifyCollectionChangedEventArgs e) => Render();

@@ -92,8 +92,6 @@ namespace UraniumUI.Material.Controls
 
         public DataTemplate? ContentTemplate { get; set; }
 
-        public View? Content { get; set; }
-
         public ICommand Command { get; }
 
         internal TabView? TabView { get; set; }
@@ -133,7 +131,7 @@ namespace UraniumUI.Material.Controls
             foreach (var tab in Items)
                 tab.IsSelected = tab == item;
             SelectedTab = item;
-            content.Content = item.Content ?? item.ContentTemplate?.CreateContent() as View;
+            content.Content = item.ContentTemplate?.CreateContent() as View;
         }
 
         private void Render()

@@ -1,7 +1,7 @@
 // MAUI Essentials for the headless host (on plain net10.0 every Essentials member throws until a
 // platform supplies it). App data lives in LANTAVIA_APPDATA, else ~/.local/share/LantaVia;
 // SecureStorage and Preferences are JSON files there; Connectivity reads this machine's network
-// interfaces; Browser and Launcher record and print what they are asked to open; FilePicker takes
+// interfaces; Browser prints what it is asked to open; FilePicker takes
 // the next queued answer as the file picked.
 using System.Net.NetworkInformation;
 using System.Reflection;
@@ -11,8 +11,6 @@ namespace HeadlessHost;
 
 internal static class Essentials
 {
-    public static readonly List<string> Opened = new();
-
     public static string AppData
     {
         get
@@ -32,8 +30,6 @@ internal static class Essentials
         Set(typeof(Preferences), "SetDefault", new HostPreferences());
         Set(typeof(Connectivity), "SetCurrent", new HostConnectivity());
         Set(typeof(Browser), "SetDefault", new HostBrowser());
-        Set(typeof(Launcher), "SetDefault", new HostLauncher());
-        Set(typeof(DeviceInfo), "SetCurrent", new HostDeviceInfo());
         Set(typeof(AppInfo), "SetCurrent", new HostAppInfo());
         Set(typeof(FilePicker), "SetDefault", new HostFilePicker());
     }
@@ -42,12 +38,7 @@ internal static class Essentials
     private static void Set(Type facade, string method, object implementation) =>
         facade.GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, [implementation]);
 
-    public static void Record(string what)
-    {
-        lock (Opened)
-            Opened.Add(what);
-        Host.Print($"opened: {what}");
-    }
+    public static void Record(string what) => Host.Print($"opened: {what}");
 }
 
 internal sealed class HostFileSystem : IFileSystem
@@ -155,37 +146,6 @@ internal sealed class HostBrowser : IBrowser
         Essentials.Record(uri.ToString());
         return Task.FromResult(true);
     }
-}
-
-internal sealed class HostLauncher : ILauncher
-{
-    public Task<bool> CanOpenAsync(Uri uri) => Task.FromResult(true);
-
-    public Task<bool> OpenAsync(Uri uri)
-    {
-        Essentials.Record(uri.ToString());
-        return Task.FromResult(true);
-    }
-
-    public Task<bool> OpenAsync(OpenFileRequest request)
-    {
-        Essentials.Record(request.File?.FullPath ?? "");
-        return Task.FromResult(true);
-    }
-
-    public Task<bool> TryOpenAsync(Uri uri) => OpenAsync(uri);
-}
-
-internal sealed class HostDeviceInfo : IDeviceInfo
-{
-    public string Model => "Headless";
-    public string Manufacturer => "LantaVia";
-    public string Name => Environment.MachineName;
-    public string VersionString => Environment.OSVersion.VersionString;
-    public Version Version => Environment.OSVersion.Version;
-    public DevicePlatform Platform => DevicePlatform.WinUI;
-    public DeviceIdiom Idiom => DeviceIdiom.Desktop;
-    public DeviceType DeviceType => DeviceType.Physical;
 }
 
 internal sealed class HostAppInfo : IAppInfo

@@ -120,9 +120,6 @@ public static class Host
         return views;
     }
 
-    /// <summary>Closes the window as its close button would.</summary>
-    public static Task CloseWindow() => InvokeAsync(() => { NativeWindow?.Close(); return true; });
-
     private static UiLoop Loop => loop ?? throw new InvalidOperationException("the host is not running");
 
     internal static void Run(Action launch)

@@ -1,7 +1,7 @@
 // Stand-in for the Windows App SDK / WinUI 3 types the app names: the native window, its handle
 // and id, AppWindow with its presenter, cursors, RectInt32, and the MAUI lifecycle hook
 // AddWindows(...).OnWindowCreated. There is no native window here: the host (Host.cs) creates one
-// Microsoft.UI.Xaml.Window per MAUI window and keeps its state (size, position, maximized, cursor).
+// Microsoft.UI.Xaml.Window per MAUI window; sizing and maximizing it change nothing.
 using Microsoft.Maui.LifecycleEvents;
 
 namespace Windows.Graphics
@@ -30,15 +30,6 @@ namespace Microsoft.UI.Input
     public enum InputSystemCursorShape
     {
         Arrow,
-        Hand,
-        IBeam,
-        Wait,
-        Cross,
-        SizeAll,
-        SizeNorthSouth,
-        SizeWestEast,
-        UniversalNo,
-        Help,
     }
 
     public class InputCursor
@@ -47,11 +38,7 @@ namespace Microsoft.UI.Input
 
     public sealed class InputSystemCursor : InputCursor
     {
-        private InputSystemCursor(InputSystemCursorShape shape) => CursorShape = shape;
-
-        public InputSystemCursorShape CursorShape { get; }
-
-        public static InputSystemCursor Create(InputSystemCursorShape shape) => new(shape);
+        public static InputSystemCursor Create(InputSystemCursorShape shape) => new();
     }
 }
 
@@ -68,7 +55,7 @@ namespace Microsoft.UI.Xaml
         public bool Handled { get; set; }
     }
 
-    /// <summary>The native window of one MAUI window; Close raises Closed, which may cancel it.</summary>
+    /// <summary>The native window of one MAUI window; Close raises Closed.</summary>
     public class Window
     {
         private static readonly Dictionary<IntPtr, Window> windows = new();
@@ -88,18 +75,9 @@ namespace Microsoft.UI.Xaml
 
         public Microsoft.UI.Windowing.AppWindow AppWindow { get; }
 
-        public bool IsClosed { get; private set; }
-
         public event EventHandler<WindowEventArgs>? Closed;
 
-        /// <summary>Closes the window unless a Closed handler sets Handled.</summary>
-        public void Close()
-        {
-            var args = new WindowEventArgs();
-            Closed?.Invoke(this, args);
-            if (!args.Handled)
-                IsClosed = true;
-        }
+        public void Close() => Closed?.Invoke(this, new WindowEventArgs());
 
         internal static Window? FromHandle(IntPtr handle)
         {
@@ -119,11 +97,9 @@ namespace Microsoft.UI.Windowing
     {
         public bool IsResizable { get; set; } = true;
 
-        public bool IsMaximized { get; private set; }
-
-        public void Maximize() => IsMaximized = true;
-
-        public void Restore() => IsMaximized = false;
+        public void Maximize()
+        {
+        }
     }
 
     public sealed class AppWindow
@@ -134,9 +110,9 @@ namespace Microsoft.UI.Windowing
 
         public AppWindowPresenter Presenter { get; set; } = new OverlappedPresenter();
 
-        public Windows.Graphics.RectInt32 Bounds { get; private set; } = new() { Width = 1200, Height = 800 };
-
-        public void MoveAndResize(Windows.Graphics.RectInt32 rect) => Bounds = rect;
+        public void MoveAndResize(Windows.Graphics.RectInt32 rect)
+        {
+        }
 
         public static AppWindow? GetFromWindowId(WindowId id) =>
             Microsoft.UI.Xaml.Window.FromHandle((IntPtr)id.Value)?.AppWindow;

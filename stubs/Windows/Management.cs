@@ -4,7 +4,9 @@
 //       DNSServerSearchOrder is /etc/resolv.conf's nameservers unless SetDNSServerSearchOrder set a
 //       list, which is kept in a state file (WMI_STANDIN_STATE, default under the temp folder)
 //       instead of changing the machine;
-//   Win32_ComputerSystem (TotalPhysicalMemory), Win32_PhysicalMemory (Capacity) from /proc/meminfo;
+//   Win32_ComputerSystem: TotalPhysicalMemory from /proc/meminfo, Manufacturer and Model from
+//       /sys/class/dmi/id/sys_vendor and product_name where present (nothing otherwise);
+//   Win32_PhysicalMemory (Capacity) from /proc/meminfo;
 //   Win32_BaseBoard (SerialNumber) from the board serial or /etc/machine-id;
 //   Win32_Processor (ProcessorId, Name, NumberOfCores, NumberOfLogicalProcessors) from /proc/cpuinfo;
 //   Win32_OperatingSystem from /etc/os-release;
@@ -86,8 +88,6 @@ public class ManagementObjectSearcher : IDisposable
     public ManagementObjectCollection Get()
     {
         var match = Regex.Match(query, @"FROM\s+(\w+)(?:\s+WHERE\s+(.*))?$", RegexOptions.IgnoreCase);
-        if (!match.Success)
-            throw new ManagementException("Invalid query");
         var className = match.Groups[1].Value;
         var rows = Machine.Query(className);
         var where = match.Groups[2].Value;
@@ -111,13 +111,6 @@ public class ManagementObjectSearcher : IDisposable
     }
 }
 
-public class ManagementException : Exception
-{
-    public ManagementException(string message) : base(message)
-    {
-    }
-}
-
 internal static class Machine
 {
     private static string StateFile => Environment.GetEnvironmentVariable("WMI_STANDIN_STATE")
@@ -126,7 +119,12 @@ internal static class Machine
     public static List<Dictionary<string, object?>> Query(string className) => className switch
     {
         "Win32_NetworkAdapterConfiguration" => Adapters(),
-        "Win32_ComputerSystem" => [new() { ["TotalPhysicalMemory"] = MemoryBytes(), ["Name"] = Environment.MachineName }],
+        "Win32_ComputerSystem" => [new()
+        {
+            ["TotalPhysicalMemory"] = MemoryBytes(),
+            ["Manufacturer"] = ReadText("/sys/class/dmi/id/sys_vendor"),
+            ["Model"] = ReadText("/sys/class/dmi/id/product_name"),
+        }],
         "Win32_PhysicalMemory" => [new() { ["Capacity"] = MemoryBytes() }],
         "Win32_BaseBoard" => [new() { ["SerialNumber"] = BoardSerial() }],
         "Win32_Processor" => [Processor()],
@@ -152,7 +150,6 @@ internal static class Machine
                 ["Description"] = name,
                 ["SettingID"] = name,
                 ["IPEnabled"] = true,
-                ["MACAddress"] = ReadText(Path.Combine(path, "address")),
                 ["DNSServerSearchOrder"] = DnsServers(name),
             });
         }

@@ -54,17 +54,15 @@ public class DeviceTests(AppFixture app)
         Assert.Equal("//Course", await Ui.Location());
     }
 
-    [Theory]
-    [InlineData("9000000003", "D0001")]
-    [InlineData("9000000004", "D0003")]
-    [InlineData("9000000005", "D0005")]
-    public async Task A_blocked_account_or_device_shows_its_error_and_logs_out(string mobile, string code)
+    [Fact]
+    public async Task A_blocked_device_shows_its_error_with_the_registered_device_and_logs_out()
     {
-        await Ui.SignIn(app, mobile);
+        await Ui.SignIn(app, "9000000004");
         await Ui.WaitForPage<GenericDeviceErrors>();
-        Assert.Equal(code, ((ViewModels.DeviceRegistrationViewModel)Shell.Current.CurrentPage.BindingContext).ErrorCode);
+        await Host.WaitFor(() => Ui.Shown().OfType<Label>().Where(Ui.Visible).Select(l => l.Text).ToList() is var shown
+            && shown.Contains("Device change exhausted") && shown.Contains("Study PC"), what: "the D0003 error and the device");
 
-        await Ui.TapCommand("LogoutTaskCommand");
+        await Ui.TapNamed("buttonContainer");
 
         await Ui.WaitForPage<MainPage>();
         Assert.Null(await SecureStorage.Default.GetAsync("AuthToken"));

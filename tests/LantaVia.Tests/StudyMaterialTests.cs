@@ -102,5 +102,14 @@ public class StudyMaterialTests(AppFixture app)
         Assert.Equal("I was travelling for my exams", course.CourseItemExtensionStatus.Expiry_extend_request_detail.Expiry_extend_request.Message);
         Assert.Equal(requests - 1, course.CourseItemExtensionStatus.Expiry_extend_request_detail.Remaining_expiry_extend_request_count);
         Assert.False(course.ShouldHideExtensionRequestForm);
+
+        // Another learner of the course sees neither the request nor its count.
+        await Ui.SignInReady(app, "9000000010");
+        var other = await Ui.OpenCourse("c1");
+        start = Host.Lines.Count;
+        await Ui.TapOn<CustomViews.RequestVideoAccess>("v2");
+        await Ui.WaitForLine("popup: RequestVideoAccessPopup", start);
+        await Host.WaitFor(() => other.CourseItemExtensionStatus?.Expiry_extend_request_detail?.Remaining_expiry_extend_request_count == requests, what: "the other learner's count");
+        Assert.DoesNotContain(await Host.InvokeAsync(() => Ui.Descendants(Host.OpenPopups.Last()).OfType<Label>().Select(l => l.Text).ToList()), t => t == "I was travelling for my exams");
     }
 }
