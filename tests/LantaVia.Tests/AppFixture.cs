@@ -26,7 +26,8 @@ public sealed class AppFixture
         Environment.SetEnvironmentVariable("LANTAVIA_API_URL", Server.Urls.First(u => u.StartsWith("http://")));
         var thread = new Thread(() => Microsoft.UI.Xaml.Application.Start(p => new LantaVia.WinUI.App())) { IsBackground = true, Name = "UI" };
         thread.Start();
-        Host.Ready.Wait(TimeSpan.FromSeconds(60));
+        if (!Host.Ready.Wait(TimeSpan.FromSeconds(60)))
+            throw new TimeoutException("the app did not start within 60 s\n" + string.Join("\n", Host.Lines));
     }
 
     public string AppData { get; }

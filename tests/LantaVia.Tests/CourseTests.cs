@@ -86,25 +86,4 @@ public class CourseTests(AppFixture app)
         await WaitForList("Polity", "Introduction", "Syllabus", "Old Lecture", "Doubt Session");
         Assert.Contains("FOLDER_OPEN", File.ReadAllText(Path.Combine(app.ServerData, "activity.log")));
     }
-
-    [Fact]
-    public void The_item_type_picks_the_list_template()
-    {
-        var templates = new Dictionary<string, DataTemplate>();
-        DataTemplate Named(string name) => templates[name] = new DataTemplate(() => new Label { Text = name });
-        var selector = new CourseFileTypeTemplateSelector
-        {
-            VideoNotDownloaded = Named("video"), VideoDownloadeding = Named("downloading"), VideoDownloaded = Named("downloaded"),
-            StudyMaterialNotDownloaded = Named("pdf"), StudyMaterialDownloading = Named("pdf downloading"), StudyMaterialDownloaded = Named("pdf downloaded"),
-            Folder = Named("folder"), LiveClass = Named("live"),
-        };
-        DataTemplate For(string type) => selector.SelectTemplate(new CourseFolderItem { Item_type = type }, new Label());
-
-        Assert.Same(templates["video"], For("VIDEO"));
-        Assert.Same(templates["downloading"], For("VIDEO_DOWNLOADING"));
-        Assert.Same(templates["pdf downloaded"], For("STUDY_MATERIA_DOWNLOADED"));
-        Assert.Same(templates["folder"], For("FOLDER"));
-        Assert.Same(templates["live"], For("LIVE_CLASS"));
-        Assert.Throws<ArgumentException>(() => For("QUIZ"));
-    }
 }

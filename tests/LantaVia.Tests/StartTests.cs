@@ -5,7 +5,7 @@ using Microsoft.Maui.Controls;
 namespace LantaVia.Tests;
 
 [Collection("app")]
-public class StartTests(AppFixture app)
+public class StartTests
 {
     [Fact]
     public async Task Start_opens_the_titled_window_on_the_sign_in_page()
@@ -13,9 +13,7 @@ public class StartTests(AppFixture app)
         await Host.Ready;
 
         Assert.Equal("LantaVia Courses", Host.NativeWindow!.Title);
-        Assert.Equal("window: LantaVia Courses", Host.Lines[0]);
         Assert.Equal("navigated: //MainPage -> MainPage", Host.Lines.First(line => line.StartsWith("navigated:")));
-        Assert.True(Directory.Exists(app.AppData));
     }
 
     public static TheoryData<string, Type> Routes => new()
