@@ -175,6 +175,22 @@ public static class Ui
             && Descendants(v).OfType<Label>().Any(l => l.Text == text)
             && Ancestors(v).Any(a => a.BindingContext is TItem item && match(item))));
 
+    /// <summary>The texts of the labels a person sees on the page, its lists' items included.</summary>
+    public static List<string> VisibleTexts() => Shown().OfType<Label>().Where(Visible).Select(l => l.Text).ToList();
+
+    /// <summary>Does what opens a PDF viewer window, closes that window again and gives what it showed.</summary>
+    public static async Task<string> ViewerOpenedBy(Func<Task> open, TimeSpan? timeout = null)
+    {
+        var windows = Host.Windows.Count;
+        await open();
+        await Host.WaitFor(() => Host.Windows.Count > windows, timeout, "the viewer window");
+        var viewer = Assert.IsType<Views.Viewers.PdfViewer>(Host.Windows[^1].Page);
+        var source = await Host.InvokeAsync(() => ((UrlWebViewSource)viewer.FindByName<WebView>("webview").Source).Url);
+        await Host.InvokeAsync(() => Application.Current!.CloseWindow(Host.Windows[^1]));
+        await Host.WaitFor(() => Host.Windows.Count == windows, what: "the viewer window closed");
+        return source;
+    }
+
     /// <summary>Whether a person sees the view: it and every view around it are visible.</summary>
     public static bool Visible(Element e) => Ancestors(e).OfType<VisualElement>().All(v => v.IsVisible);
 

@@ -55,7 +55,6 @@ public class CourseTests(AppFixture app)
         var course = await WaitForCourse("Foundation Course", 5);
         Assert.Equal(["Course Content", "Live Classes", "Mains Test", "Prelims Test"], await Host.InvokeAsync(() =>
             Ui.Descendants(Ui.Named<Syncfusion.Maui.Toolkit.TabView.SfTabView>("MainTabView")).OfType<Label>().Where(Ui.Visible).Take(4).Select(l => l.Text)));
-        Task<string[]> ShownTexts() => Host.InvokeAsync(() => Ui.Shown().OfType<Label>().Where(Ui.Visible).Select(l => l.Text).ToArray());
 
         Task OpenFolder(string name) => Ui.TapItem<CourseFolderItem>(item => item.Item_type == "FOLDER" && item.Folder_name == name);
         async Task WaitForList(params string[] names) => await Host.WaitFor(
@@ -63,7 +62,7 @@ public class CourseTests(AppFixture app)
 
         await OpenFolder("Polity");
         await WaitForList("Lectures", "The Constitution");
-        var shown = await ShownTexts();
+        var shown = await Host.InvokeAsync(Ui.VisibleTexts);
         Assert.Contains("Lectures", shown);
         Assert.Contains("The Constitution", shown);
         Assert.DoesNotContain("Introduction", shown);

@@ -59,8 +59,7 @@ public class DeviceTests(AppFixture app)
     {
         await Ui.SignIn(app, "9000000004");
         await Ui.WaitForPage<GenericDeviceErrors>();
-        await Host.WaitFor(() => Ui.Shown().OfType<Label>().Where(Ui.Visible).Select(l => l.Text).ToList() is var shown
-            && shown.Contains("Device change exhausted") && shown.Contains("Study PC"), what: "the D0003 error and the device");
+        await Host.WaitFor(() => Ui.VisibleTexts() is var shown && shown.Contains("Device change exhausted") && shown.Contains("Study PC"), what: "the D0003 error and the device");
 
         await Ui.TapNamed("buttonContainer");
 

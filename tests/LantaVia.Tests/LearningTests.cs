@@ -95,21 +95,13 @@ public class LearningTests(AppFixture app)
         await Press("Submit");
         await Ui.WaitForLine("alert: Warning: Mains practice copy submitted successfully", start);
         await Host.WaitFor(() => course.PracticeModel.Course.Submission_list.Count == 2, what: "the new submission");
-        var shown = await Host.InvokeAsync(() => Ui.Shown().OfType<Label>().Where(Ui.Visible).Select(l => l.Text).ToList());
+        var shown = await Host.InvokeAsync(Ui.VisibleTexts);
         Assert.Equal(2, shown.Count(t => t == "Essay"));
         Assert.Contains("Status: SUBMITTED", shown);
         Assert.Contains("Status: EVALUATED", shown);
 
-        async Task<string> OpenedSheet(string button, string status)
-        {
-            var windows = Host.Windows.Count;
-            await Ui.TapLabelled<SubmissionList>(button, s => s.Status == status);
-            await Host.WaitFor(() => Host.Windows.Count > windows, what: "the answer sheet's window");
-            var viewer = Assert.IsType<Views.Viewers.PdfViewer>(Host.Windows[^1].Page);
-            var url = await Host.InvokeAsync(() => ((UrlWebViewSource)viewer.FindByName<WebView>("webview").Source).Url);
-            await Host.InvokeAsync(() => Application.Current!.CloseWindow(Host.Windows[^1]));
-            return url;
-        }
+        Task<string> OpenedSheet(string button, string status) =>
+            Ui.ViewerOpenedBy(() => Ui.TapLabelled<SubmissionList>(button, s => s.Status == status));
         var submitted = course.PracticeModel.Course.Submission_list[0];
         Assert.Equal(submitted.Answer_sheet_url, await OpenedSheet("View Uploaded Answer Sheet", "SUBMITTED"));
         Assert.Matches("^https://127.0.0.1:[0-9]+/media/uploads/.+[.]pdf$", submitted.Answer_sheet_url);

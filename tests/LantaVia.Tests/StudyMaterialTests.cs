@@ -69,16 +69,10 @@ public class StudyMaterialTests(AppFixture app)
     public async Task With_printing_allowed_a_pdf_opens_in_the_app_s_own_viewer_window()
     {
         await DownloadSyllabus("9000000010");
-        var windows = Host.Windows.Count;
 
-        await Ui.TapLabelled("View", Item("s1"));
+        var source = await Ui.ViewerOpenedBy(() => Ui.TapLabelled("View", Item("s1")), TimeSpan.FromSeconds(60));
 
-        await Host.WaitFor(() => Host.Windows.Count > windows, TimeSpan.FromSeconds(60), "the viewer window");
-        var viewer = Assert.IsType<Views.Viewers.PdfViewer>(Host.Windows[^1].Page);
-        var source = await Host.InvokeAsync(() => ((UrlWebViewSource)viewer.FindByName<WebView>("webview").Source).Url);
         Assert.Equal(Path.Combine(app.AppData, "LorveRix", "StudyMaterialProcessed", "9000000010", "c1", "sf1.pdf"), source);
-        await Host.InvokeAsync(() => Microsoft.Maui.Controls.Application.Current!.CloseWindow(Host.Windows[^1]));
-        await Host.WaitFor(() => Host.Windows.Count == windows, what: "the viewer window closed");
     }
 
     [Fact]
