@@ -97,11 +97,11 @@ namespace LantaVia.Utils
                             CLOUDFLARE_SECONDARY
                         } });
 
-                        // The WMI method returns a uint code. Zero means applied; every other
-                        // code, including 1 (restart required), is counted as a failure here.
+                        // The WMI method returns a uint code. Zero means applied, 1 applied with a
+                        // restart required; every other code is counted as a failure here.
                         uint returnValue = (uint)result;
 
-                        if (returnValue == 0)
+                        if (returnValue == 0 || returnValue == 1)
                         {
                             success = true;
                         }
@@ -154,7 +154,7 @@ namespace LantaVia.Utils
                         object result = adapter.InvokeMethod("SetDNSServerSearchOrder", new object[] { null });
                         uint returnValue = (uint)result;
 
-                        if (returnValue == 0)
+                        if (returnValue == 0 || returnValue == 1)
                         {
                             success = true;
                         }

@@ -8,19 +8,19 @@ namespace LantaVia.Utils
     public static class FileEncryptor
     {
         /// <summary>
-        /// The salt is ck's UTF-8 bytes, so its length depends on ck. DecryptFile must be given the
-        /// same ck to read the same number of header bytes.
+        /// The salt is random, as long as ck's UTF-8 bytes. DecryptFile must be given the same ck
+        /// to read the same number of header bytes.
         /// </summary>
         public static void EncryptFile(string filePath, string password, string ck)
         {
-            // Convert the salt to a byte array
-            byte[] salt = Encoding.UTF8.GetBytes(ck);
+            // A fresh random salt per file, so no two files share a key and IV
+            byte[] salt = RandomNumberGenerator.GetBytes(Encoding.UTF8.GetBytes(ck).Length);
 
             // Derive the key using PBKDF2
             using (Aes aes = Aes.Create())
             {
-                // Key and IV both come from one PBKDF2 stream (32 then 16 bytes), so the same
-                // password and salt always give the same IV.
+                // Key and IV both come from one PBKDF2 stream (32 then 16 bytes) over this file's
+                // salt.
                 Rfc2898DeriveBytes keyDerivation = new Rfc2898DeriveBytes(password, salt, 10000);
                 aes.Key = keyDerivation.GetBytes(32); // 256 bits
                 aes.IV = keyDerivation.GetBytes(16); // 128 bits

@@ -20,7 +20,7 @@ namespace LantaVia.Utils
     {
         private readonly string _appDataPath = Microsoft.Maui.Storage.FileSystem.Current.AppDataDirectory;
         private readonly string _additionalLiveClassesLogFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LiveClasses", "logs");
-        private readonly string _additionalVideoPlayerLogFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LiveClasses", "logs");
+        private readonly string _additionalVideoPlayerLogFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player", "logs");
         public LogFileCompressor()
         {
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.IO.Pipes;
 using System.Threading;
@@ -7,12 +8,16 @@ using System.Threading.Tasks;
 namespace LantaVia.Utils
 {
     /// <summary>
-    /// Hands the same fixed argument string to every client that connects, until stopped.
+    /// Hands the same fixed argument string to every client that connects, until stopped or
+    /// replaced by a newer server of the same pipe name.
     /// </summary>
     public class NamedPipeServer
     {
         private readonly string pipeName;
         private readonly CancellationTokenSource cts;
+        // The running server of each pipe name: a newer one stops it, so clients never get an
+        // earlier launch's arguments.
+        private static readonly ConcurrentDictionary<string, NamedPipeServer> running = new();
 
         public NamedPipeServer(string pipeName)
         {
@@ -22,6 +27,7 @@ namespace LantaVia.Utils
 
         public async Task StartServerAsync(string arguments)
         {
+            running.AddOrUpdate(pipeName, this, (_, earlier) => { earlier.StopServer(); return this; });
             try
             {
                 // A fresh pipe instance is made per client; after one client is served, the loop
@@ -36,7 +42,7 @@ namespace LantaVia.Utils
                     // OperationCanceledException handler.
                     await server.WaitForConnectionAsync(cts.Token);
 
-                    using (var writer = new StreamWriter(server))
+                    using (var writer = new StreamWriter(server, leaveOpen: true))
                     {
                         writer.AutoFlush = true;
                         await writer.WriteLineAsync(arguments);

@@ -362,11 +362,11 @@ public class PdfLauncher
         }
 
         using (var memoryStream = new MemoryStream(byteArray))
+        using (var source = new Bitmap(memoryStream))
         {
             // GDI+ requires the source stream to stay open for the Bitmap's lifetime; this stream
-            // is disposed on return.
-            var bitmap = new Bitmap(memoryStream);
-            return bitmap;
+            // is disposed on return, so a copy that does not need it is returned.
+            return new Bitmap(source);
         }
     }
 

@@ -54,10 +54,12 @@ public class PlayerLauncher
 
             if (filteredProcesses.Length > 0)
             {
-                // Only the first match is killed. Any further instances are left running.
-                var process = filteredProcesses.First();
-                process.Kill();
-                logger.LogDebug($"Killed process: {process.ProcessName} (ID: {process.Id})");
+                // Every match is killed, so no earlier instance is left running.
+                foreach (var process in filteredProcesses)
+                {
+                    process.Kill();
+                    logger.LogDebug($"Killed process: {process.ProcessName} (ID: {process.Id})");
+                }
             }
             else
             {
@@ -186,15 +188,12 @@ public class PlayerLauncher
             // the separator would shift every later field.
             var argument = ($"{finalPath}{"|#|#|"}{videoId}{"|#|#|"}{token}{"|#|#|"}{courseId}{"|#|#|"}{userName}{"|#|#|"}{fileId}{"|#|#|"}{deviceId}");
             
-        // The pipe server is created once per launcher instance. Later launches reuse it, and it
-        // still carries the argument from the first launch.
-        if (pipeServer == null)
-        {
-             pipeServer = new NamedPipeServer("VideoPlayerStream");
-             // The server starts before the player process, so the player can connect as soon as
-             // it runs.
-             LauncherTask=Task.Run(() => pipeServer.StartServerAsync(argument));
-        }
+        // Each launch replaces the pipe server, so it carries this launch's argument.
+        pipeServer?.StopServer();
+        pipeServer = new NamedPipeServer("VideoPlayerStream");
+        // The server starts before the player process, so the player can connect as soon as
+        // it runs.
+        LauncherTask=Task.Run(() => pipeServer.StartServerAsync(argument));
             var player =Process.Start(startInfo);
             bool status = await ProgramVisibilityDetector.DetectVisiblity(player);
             var totalStartTime= (DateTime.Now - timeToStart).TotalSeconds;

@@ -101,6 +101,11 @@ public class SidebarTests(AppFixture app)
     public async Task Logs_are_zipped_with_the_system_summary_and_uploaded()
     {
         await Ui.SignInReady(app, Mobile);
+        foreach (var program in new[] { "Player", "LiveClasses" })
+        {
+            Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, program, "logs"));
+            File.WriteAllText(Path.Combine(AppContext.BaseDirectory, program, "logs", program + "-log.txt"), program);
+        }
         // The periodic uploads that navigation starts name their zips by the same second and may
         // take this one's file: the app then shows a failure, and a later second is tried.
         var uploaded = false;
@@ -120,6 +125,8 @@ public class SidebarTests(AppFixture app)
         var names = archive.Entries.Select(e => e.Name).ToList();
         Assert.Contains("SystemInfo.txt", names);
         Assert.Contains(names, n => n.StartsWith("logs") && n.EndsWith(".txt"));
+        Assert.Single(names, "Player-log.txt");
+        Assert.Single(names, "LiveClasses-log.txt");
     }
 
     [Fact]

@@ -44,6 +44,12 @@ public class VideoTests(AppFixture app)
         var received = File.ReadAllLines(log);
         Assert.StartsWith(Chunks("c1", "v1") + "|#|#|vd1|#|#|", received[0]);
         Assert.Equal("checked: ok", received[1]);
+        // The pipe keeps serving the lesson to a player that connects again.
+        using (var again = new System.IO.Pipes.NamedPipeClientStream(".", "VideoPlayerStream", System.IO.Pipes.PipeDirection.InOut))
+        {
+            await again.ConnectAsync(5000);
+            Assert.Equal(received[0], new StreamReader(again).ReadLine());
+        }
         await Host.InvokeAsync(Utils.GenericUtils.CloseChildProcesses);
 
         await Ui.TapOn<DeleteButton>("v1");
