@@ -89,10 +89,15 @@ public partial class GenericFileDownloader : ObservableObject, ISingleFileDownlo
         // Completed.
         DownloadingItemId = "";
         // A cancelled download also ends as Completed, but without the final 100 percent progress
-        // event, so listeners can tell the two apart only by that missing event.
+        // event, so listeners can tell the two apart only by that missing event. An error fails.
         if (e.Cancelled)
         {
             CurrentDownloadStatus = DownloadStatus.Completed;
+        }
+        else if (e.Error != null)
+        {
+            CurrentDownloadStatus = DownloadStatus.Failed;
+            DownloadFailed?.Invoke(this, new DownloadFailedEventArgs());
         }
         else
         {

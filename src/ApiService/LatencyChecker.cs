@@ -25,7 +25,7 @@ public class LatencyChecker
 
 
     // Static HTTP client to avoid port exhaustion and connection latency
-    private static readonly HttpClient _httpClient = new HttpClient();
+    private static readonly HttpClient _httpClient = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
     /// <summary>
     /// Static and cleared at the start of every test run, so all instances share one log and
@@ -37,8 +37,6 @@ public class LatencyChecker
     {
         _userInfoContainer = userInfoContainer;
         this.serverLogger = serverLogger;
-        // Sets the timeout on the shared static client, affecting every LatencyChecker instance.
-        _httpClient.Timeout = TimeSpan.FromSeconds(10);
     }
 
     
@@ -384,10 +382,10 @@ public class LatencyChecker
     }
 
     /// <summary>
-    /// Disposes the static shared client, so every LatencyChecker instance loses it afterwards.
+    /// The static client is shared by every LatencyChecker instance and kept for the process, so
+    /// an instance has nothing of its own to release.
     /// </summary>
     public void Dispose()
     {
-        _httpClient?.Dispose();
     }
 }

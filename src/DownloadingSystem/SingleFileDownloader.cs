@@ -177,8 +177,12 @@ public class  SingleFileDownloader: ISingleFileDownloader, IFileDownloader
                 if (isDownloaded == false)
                 {
                     await DownloadFileAsync(url, _cts.Token);
-                    Console.WriteLine("Download completed successfully.");
-                    return; // Stop after successful download
+                    // A read that ended short or unsaved goes on to the next mirror.
+                    if (isDownloaded || _isPaused)
+                    {
+                        Console.WriteLine("Download completed successfully.");
+                        return; // Stop after successful download
+                    }
                 }
             }
             catch (OperationCanceledException)
@@ -206,6 +210,7 @@ public class  SingleFileDownloader: ISingleFileDownloader, IFileDownloader
         }
 
         Console.WriteLine("All URLs failed.");
+        DownloadFailed?.Invoke(this, new DownloadFailedEventArgs());
     }
 
     private async Task DownloadFileAsync(string url, CancellationToken cancellationToken)
@@ -232,7 +237,12 @@ public class  SingleFileDownloader: ISingleFileDownloader, IFileDownloader
             cancellationToken);
 
         response.EnsureSuccessStatusCode();
-
+        // A server that ignores the Range sends the whole file again: start the buffer over.
+        if (_downloadedBytes > 0 && response.StatusCode != System.Net.HttpStatusCode.PartialContent)
+        {
+            _buffer?.SetLength(0);
+            _downloadedBytes = 0;
+        }
 
 
         // The total is fixed once per queued job, so a later mirror or resume keeps the size
@@ -324,6 +334,7 @@ public class  SingleFileDownloader: ISingleFileDownloader, IFileDownloader
                             // Set only after the bytes reach disk, so StartDownloadAsync skips the
                             // remaining mirrors.
                             isDownloaded = true;
+                            DownloadCompletedChanged?.Invoke(this, new DownloadCompletedChangedEventsArgs());
                             }
                         }
                         finally
@@ -337,7 +348,8 @@ public class  SingleFileDownloader: ISingleFileDownloader, IFileDownloader
                     }
                     catch (Exception e)
                     {
-                      
+                        // Reported by StartDownloadAsync, which then tries the next mirror.
+                        throw;
                     }
             }
         }

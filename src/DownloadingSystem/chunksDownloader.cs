@@ -118,7 +118,7 @@ public partial class ChunksDownloader : ObservableObject, IMultiFileDownloader
     }
 
     private int workingUrlIndex = -1;
-    private HashSet<int> failedUrls = new HashSet<int>();
+    private ConcurrentDictionary<int, bool> failedUrls = new();
 
     private async Task ProcessDownloads(int maxRetries)
     {
@@ -166,14 +166,15 @@ public partial class ChunksDownloader : ObservableObject, IMultiFileDownloader
                             {
                                 activeIndex = workingUrlIndex;
                             }
-                            else if (!failedUrls.Contains(urlIndex))
+                            else if (!failedUrls.ContainsKey(urlIndex) || urlIndex == request.Url.Length - 1)
                             {
                                 activeIndex = urlIndex;
                             }
                             else
                             {
                                 // failedUrls is shared by all workers and chunks. A mirror that
-                                // failed once is skipped for every later chunk.
+                                // failed once is skipped for every later chunk, except the last,
+                                // which is always tried so each round ends in a success or a retry.
                                 continue; // Skip to the next urlIndex
                             }
 
@@ -193,7 +194,7 @@ public partial class ChunksDownloader : ObservableObject, IMultiFileDownloader
                             _logger.LogInformation($"Downloaded {request.FileName.Split(@"/").Last()} successfully: {activeIndex}");
                             break; // Success, exit URL loop
                         }
-                        catch (OperationCanceledException ex)
+                        catch (OperationCanceledException ex) when (_cancellationTokenSource.IsCancellationRequested)
                         {
                             Interlocked.Increment(ref _failedDownloads);
                             _logger.LogError("Download cancelled " + ex.Message);
@@ -201,7 +202,7 @@ public partial class ChunksDownloader : ObservableObject, IMultiFileDownloader
                         }
                         catch (Exception ex)
                         {
-                            failedUrls.Add(urlIndex);
+                            failedUrls.TryAdd(urlIndex, true);
 
                             _logger.LogError(ex, $"Download failed for {request.FileName.Split(@"/").Last()} : {urlIndex}: {ex.Message}");
                             await _serverLogger.LogError($"Download failed for {urlIndex}: {ex.Message} {request.FileName}", ex.ToString());
@@ -230,7 +231,7 @@ public partial class ChunksDownloader : ObservableObject, IMultiFileDownloader
                                     Interlocked.Increment(ref _failedDownloads);
                                     _logger.LogError("Max retries exceeded for " + request.FileName.Split(@"/").Last() + ". Marking as failed.");
                                     await _serverLogger.LogNormalMessage("Max retries exceeded for " + request.FileName + ".");
-                                    permanentlyFailed.Add(request.FileName); // Record permanently failed file
+                                    lock (permanentlyFailed) permanentlyFailed.Add(request.FileName); // Record permanently failed file
                                 }
 
                                 break; // Max retries reached, stop trying
@@ -371,6 +372,7 @@ public partial class ChunksDownloader : ObservableObject, IMultiFileDownloader
         totalDownloadedBytes = 0;
         _downloadQueue.Clear();
         permanentlyFailed.Clear();
+        failedUrls.Clear();
         _consecutiveFailingLimit = 3;
         workingUrlIndex = -1;
         // A fresh token source is needed because a cancelled one stays cancelled and would stop

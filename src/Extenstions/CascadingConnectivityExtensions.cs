@@ -13,10 +13,10 @@ public static class CascadingConnectivityExtensions
     private static readonly HttpClient _httpClient = new() { Timeout = TimeSpan.FromSeconds(5) };
     /// <summary>
     /// Failure counts and skips are static and shared by every caller for the life of the process,
-    /// with no locking.
+    /// in concurrent collections.
     /// </summary>
-    private static readonly Dictionary<string, int> _testFailureCount = new();
-    private static readonly HashSet<string> _permanentlySkippedTests = new();
+    private static readonly System.Collections.Concurrent.ConcurrentDictionary<string, int> _testFailureCount = new();
+    private static readonly System.Collections.Concurrent.ConcurrentDictionary<string, bool> _permanentlySkippedTests = new();
     
     private static readonly List<string> _primaryUrls = new()
     {
@@ -62,9 +62,7 @@ public static class CascadingConnectivityExtensions
             if (!ShouldSkipTest("basic", options))
             {
                 result.AddStep("Basic Connectivity Check", skipped: false);
-                // This reads the shared Connectivity.Current instance, not the one the method
-                // extends.
-                var networkAccess = Connectivity.Current.NetworkAccess;
+                var networkAccess = connectivity.NetworkAccess;
                 if (networkAccess == NetworkAccess.Internet)
                 {
                     result.SetStepSuccess("Basic Connectivity Check", "Network access available");
@@ -73,9 +71,8 @@ public static class CascadingConnectivityExtensions
                     return result;
                 }
                 result.SetStepFailed("Basic Connectivity Check", "No network access detected");
-                // A failed basic check still counts toward skipping, so after enough offline calls
-                // the quick OS check is no longer tried at all.
-                TrackFailure("basic", options);
+                // A failed basic check is not counted, so the quick OS check is always tried and
+                // sees the network return.
             }
             else
             {
@@ -97,8 +94,7 @@ public static class CascadingConnectivityExtensions
                 result.SetStepFailed("Primary HTTP Check", $"All primary endpoints failed: {primaryResult.LastError}");
                 TrackFailure("primary-http", options);
                 
-                // With cascading off, only the basic and primary checks can run; this return is
-                // reached only when the primary step ran and failed.
+                // With cascading off, only the basic and primary checks can run.
                 if (!options.EnableCascading)
                 {
                     result.SetFailed("Primary HTTP Check", "Cascading disabled, stopping here");
@@ -108,6 +104,11 @@ public static class CascadingConnectivityExtensions
             else
             {
                 result.AddStep("Primary HTTP Check", skipped: true);
+                if (!options.EnableCascading)
+                {
+                    result.SetFailed("Primary HTTP Check", "Cascading disabled, stopping here");
+                    return result;
+                }
             }
 
             // 2. Secondary HTTP endpoints (only if enabled and first failed)
@@ -242,21 +243,21 @@ public static class CascadingConnectivityExtensions
     public static void ResetPingCapability(this IConnectivity connectivity)
     {
         ResetFailureCount("ping");
-        _permanentlySkippedTests.Remove("ping");
+        _permanentlySkippedTests.TryRemove("ping", out _);
     }
 
     public static bool IsPingSupported(this IConnectivity connectivity)
     {
-        return !_permanentlySkippedTests.Contains("ping");
+        return !_permanentlySkippedTests.ContainsKey("ping");
     }
 
     public static DeviceCapabilityInfo GetDeviceCapabilities(this IConnectivity connectivity)
     {
         return new DeviceCapabilityInfo
         {
-            PingSupported = !_permanentlySkippedTests.Contains("ping"),
-            DnsSupported = !_permanentlySkippedTests.Contains("dns"),
-            SocketSupported = !_permanentlySkippedTests.Contains("socket"),
+            PingSupported = !_permanentlySkippedTests.ContainsKey("ping"),
+            DnsSupported = !_permanentlySkippedTests.ContainsKey("dns"),
+            SocketSupported = !_permanentlySkippedTests.ContainsKey("socket"),
             PingFailureCount = _testFailureCount.GetValueOrDefault("ping", 0),
             DnsFailureCount = _testFailureCount.GetValueOrDefault("dns", 0),
             SocketFailureCount = _testFailureCount.GetValueOrDefault("socket", 0)
@@ -264,13 +265,13 @@ public static class CascadingConnectivityExtensions
     }
 
     /// <summary>
-    /// Once a test reaches the failure limit it is added to the permanent set, and only
-    /// ResetPingCapability removes an entry, and only for ping.
+    /// Once a test reaches the failure limit it is added to the skipped set, until a check
+    /// succeeds and clears the counts and the set.
     /// </summary>
     private static bool ShouldSkipTest(string testType, CascadingOptions options)
     {
         // Check if permanently skipped
-        if (_permanentlySkippedTests.Contains(testType))
+        if (_permanentlySkippedTests.ContainsKey(testType))
             return true;
 
         // Check adaptive skipping based on failure count
@@ -281,7 +282,7 @@ public static class CascadingConnectivityExtensions
             // test.
             if (failures >= options.MaxFailedAttemptsBeforeSkip)
             {
-                _permanentlySkippedTests.Add(testType);
+                _permanentlySkippedTests.TryAdd(testType, true);
                 return true;
             }
         }
@@ -304,13 +305,15 @@ public static class CascadingConnectivityExtensions
         if (!options.AdaptiveSkipping) return;
         
         // Example: counts go 0 → 1 → 2 → 3, and the next check at the default limit skips the test
-        // for good.
+        // until a check succeeds.
         _testFailureCount[testType] = _testFailureCount.GetValueOrDefault(testType, 0) + 1;
     }
 
     private static void ResetFailureCount(string testType)
     {
-        _testFailureCount.Remove(testType);
+        // A success means the network is back: every check is counted and tried afresh.
+        _testFailureCount.Clear();
+        _permanentlySkippedTests.Clear();
     }
 
     private static async Task<HttpTestResult> TestHttpEndpoints(List<string> urls, TimeSpan timeout)

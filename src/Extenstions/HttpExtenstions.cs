@@ -39,7 +39,7 @@ public static class HttpExtenstions
     {
         try
         {
-            var ping = new Ping();
+            using var ping = new Ping();
             var reply = ping.Send(hostNameOrAddress, 1000);
             // Timeouts and unreachable hosts come back as a non-success status, not as an
             // exception.

@@ -24,11 +24,11 @@ public class DatabaseFactory
     /// </summary>
     public async Task<IDataAccessLayer> GetDatabaseInstance(string phoneNumberDefault = null, string ckDefault = null)
     {
-        string phoneNumber = "default";
-        string ck = "default";
+        string phoneNumber = phoneNumberDefault ?? "default";
+        string ck = ckDefault ?? "default";
 
-        // Stored credentials are read only when both arguments are null; passing either one leaves
-        // both as "default", and the arguments themselves are never used.
+        // Stored credentials are read only when both arguments are null; an argument left null
+        // otherwise stays "default".
         if (ckDefault == null && phoneNumberDefault == null)
         {
             phoneNumber = await this._storage.getPhoneNumber();

@@ -19,6 +19,8 @@ public class DownloadIndexer : IDownloadIndexer
     public Dictionary<string, List<string>> IndexDownloadedFiles(string baseDirPath)
     {
         var temp = new ConcurrentDictionary<string,List<string>>();
+        // A user with no folder here yet has nothing downloaded.
+        if (!Directory.Exists(baseDirPath)) return new();
 
         // Course folders are scanned in parallel, so results go into a concurrent dictionary and
         // are copied to a plain one on return.
@@ -61,6 +63,7 @@ public class DownloadIndexer : IDownloadIndexer
     public Dictionary<string, Dictionary<string, bool>> IndexProcessedVideos(string baseDirPath)
     {
         var temp = new ConcurrentDictionary<string, Dictionary<string, bool>>();
+        if (!Directory.Exists(baseDirPath)) return new();
 
         Parallel.ForEach(Directory.EnumerateDirectories(baseDirPath), (courseFolder) => {
             string courseId = Path.GetFileName(courseFolder);
@@ -82,8 +85,8 @@ public class DownloadIndexer : IDownloadIndexer
     }
 
     /// <summary>
-    /// The flag is set for the whole rebuild so callers of IsIndexing can see it is running; if any
-    /// scan throws, the flag stays true.
+    /// The flag is set for the whole rebuild so callers of IsIndexing can see it is running; a
+    /// folder not made yet gives an empty index.
     /// </summary>
     public void StartIndex(string userIdentifier)
     {

@@ -132,6 +132,10 @@ public class PlatformStorage(DatabaseFactory db,ILogger<PlatformStorage> logger)
                 {
                     File.Delete(Path.Combine(PlatformStorage.BASE_EXTRACTED_PATH, phoneNumber, courseId, fileId + ".zip"));
                 }
+                else if (Directory.Exists(Path.Combine(PlatformStorage.BASE_EXTRACTED_PATH, phoneNumber, courseId, fileId + ".zip")))
+                {
+                    Directory.Delete(Path.Combine(PlatformStorage.BASE_EXTRACTED_PATH, phoneNumber, courseId, fileId + ".zip"), true);
+                }
                 if (Directory.Exists(Path.Combine(PlatformStorage.BASE_EXTRACTED_PATH, phoneNumber, courseId, fileId ?? "")))
                 {
                     Directory.Delete(Path.Combine(PlatformStorage.BASE_EXTRACTED_PATH, phoneNumber, courseId, fileId ?? ""), true);

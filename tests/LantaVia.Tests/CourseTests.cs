@@ -35,6 +35,15 @@ public class CourseTests(AppFixture app)
     }
 
     [Fact]
+    public async Task A_course_without_a_title_is_filtered_out_by_a_search()
+    {
+        await Ui.SignInReady(app, "9000000011");
+        var courses = await Host.InvokeAsync(Ui.Model<CourseViewModel>);
+        await Host.InvokeAsync(() => Ui.Find<Entry>().Text = "affairs");
+        Assert.Equal(["Current Affairs"], courses.CourseListItems.Course_list!.Select(c => c.Title));
+    }
+
+    [Fact]
     public async Task The_dashboard_lists_courses_and_announcements_and_opens_a_course()
     {
         await Ui.SignInReady(app, "9000000009");

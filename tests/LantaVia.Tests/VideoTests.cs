@@ -86,12 +86,15 @@ public class VideoTests(AppFixture app)
     [Fact]
     public async Task A_chunk_whose_hash_does_not_match_is_not_kept()
     {
+        var start = Host.Lines.Count;
         await Download("c3", "f3", "v6");
 
         await Host.WaitFor(() => File.Exists(Path.Combine(app.ServerData, "error.log"))
             && File.ReadAllText(Path.Combine(app.ServerData, "error.log")).Contains("Hash mismatch for /vd6/chunk-001.enc"), what: "the hash mismatch report");
         await Host.WaitFor(() => File.Exists(Path.Combine(Chunks("c3", "v6"), "chunk-000.enc")), what: "chunk-000, fetched beside it");
         Assert.False(File.Exists(Path.Combine(Chunks("c3", "v6"), "chunk-001.enc")));
+        // Its retries run out and the learner is told.
+        await Ui.WaitForLine("alert: Warning: Download failed, please check your internet connection!", start);
     }
 
     [Fact]

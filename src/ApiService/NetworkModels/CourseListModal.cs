@@ -35,14 +35,13 @@ public partial class CoursesModel : ObservableObject
     public string? tagline;
 
     /// <summary>
-    /// Equality needs both Title and Id to match, and it casts obj directly, so an argument of
-    /// another type throws instead of returning false. A null Title or Id on this instance also
-    /// throws.
+    /// Equality needs both Title and Id to match; an argument of another type is not equal, and
+    /// a null Title or Id compares as a value.
     /// </summary>
     public override bool Equals(object? obj)
     {
-        var value = (CoursesModel)obj;
-        return Title.Equals(value?.Title ?? "") && Id.Equals(value?.Id);
+        var value = obj as CoursesModel;
+        return value != null && Title == value.Title && Id == value.Id;
     }
 
     /// <summary>
