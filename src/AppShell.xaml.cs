@@ -117,6 +117,8 @@ public partial class AppShell : Shell
                 }
                 // Log actions read the user from the database rather than from userInfoContainer,
                 // and fall back to "Default" as the file name key when no mobile number is stored.
+                try
+                {
                 var dbInstance = await db.GetDatabaseInstance();
                 UserInfo? userInfo = await dbInstance.GetUserInfoAsync();
 
@@ -124,6 +126,11 @@ public partial class AppShell : Shell
                 {
                 
                    await logFileCompressor.CompressAndSaveLatestLogs(userInfo?.personal_info?.mobile ?? "Default");
+                }
+                }
+                catch (Exception ex)
+                {
+                    await Shell.Current.CurrentPage.DisplayAlert("Error", ex.Message, "OK");
                 }
             }
             else if (route != null && route.Contains("UploadLogs"))
@@ -178,6 +185,7 @@ public partial class AppShell : Shell
                 {
                     // Catches failures from the database, compression or network calls so a tap
                     // never throws out of this async void handler.
+                    pleaseWaitDialog?.Close();
                     await Shell.Current.CurrentPage.DisplayAlert("Error", ex.Message, "OK");
 
                 }

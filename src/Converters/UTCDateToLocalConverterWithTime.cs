@@ -14,8 +14,8 @@ internal class UTCDateToLocalConverterWithTime : IValueConverter
             var month = ToMonthName(dateTime);
             var day = dateTime.Day.ToString(CultureInfo.CurrentCulture);
             var year = dateTime.Year.ToString(CultureInfo.CurrentCulture);
-            // Hour is taken from the 24-hour clock, padded to two digits.
-            var hour = dateTime.Hour.ToString("D2", CultureInfo.CurrentCulture); // 24-hour format
+            // Hour is taken from the 12-hour clock, padded to two digits, to go with AM/PM.
+            var hour = dateTime.ToString("hh", CultureInfo.CurrentCulture);
             var minute = dateTime.Minute.ToString("D2", CultureInfo.CurrentCulture);
             var amPm = dateTime.ToString("tt", CultureInfo.CurrentCulture);
 

@@ -58,7 +58,7 @@ public class CustomWebViewHandler : WebViewHandler
             var currentUri = args.Uri;
             // Whatever remains after the login URL is treated as a course id; slashes are stripped
             // so "/123/" becomes "123".
-            var extraCourseId = currentUri.Replace(loginUrl, "");
+            var extraCourseId = loginUrl == "" ? currentUri : currentUri.Replace(loginUrl, "");
             var isStorePage = Shell.Current.CurrentState.Location.OriginalString.Contains("Store");
             if(extraCourseId.Contains("/"))
             {
@@ -66,7 +66,7 @@ public class CustomWebViewHandler : WebViewHandler
             }
 
             // On the store page, reaching the login page logs the user out instead of showing it.
-            if (isStorePage && loginUrl != null && currentUri.Contains(loginUrl))
+            if (isStorePage && loginUrl != "" && currentUri.Contains(loginUrl))
             {
                 if (Shell.Current is AppShell shell)
                 {
@@ -81,14 +81,13 @@ public class CustomWebViewHandler : WebViewHandler
             else if (extraCourseId.Length <= 5)
             {
                 var mainPageUrl = infoContainer.getExternalUrl();
-                await Task.Delay(200);
 
                 // Placeholder strings stand in for missing URLs so Contains never receives null.
                 if (currentUri.Contains(loginUrl ?? "############") && !currentUri.Contains(mainPageUrl ?? "#########"))
                 {
-                    // Cancel is set after an awaited delay; WebView2 may already have read the
-                    // arguments by then.
+                    // Cancel is set before any await, while WebView2 still reads the arguments.
                     args.Cancel = true;
+                    await Task.Delay(200);
                     try
                     {
                         var tokenFetched = await viewModel.FetchExternalToken("");
@@ -108,7 +107,7 @@ public class CustomWebViewHandler : WebViewHandler
         }
         catch (Exception e)
         {
-
+            Console.WriteLine("Navigation handling failed: " + e.Message);
         }
     }
 

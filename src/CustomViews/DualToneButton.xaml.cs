@@ -16,10 +16,10 @@ public partial class DualToneButton : ContentView
         BindableProperty.Create(nameof(ButtonText), typeof(string), typeof(DualToneButton), string.Empty, BindingMode.TwoWay, propertyChanged: OnTextChanged);
 
     public static readonly BindableProperty ButtonHeightRequestProperty =
-        BindableProperty.Create(nameof(ButtonHeightRequest), typeof(double), typeof(DualToneButton), 45.0, BindingMode.TwoWay);
+        BindableProperty.Create(nameof(ButtonHeightRequest), typeof(double), typeof(DualToneButton), 45.0, BindingMode.TwoWay, propertyChanged: OnLayoutChanged);
 
     public static readonly BindableProperty ButtonPaddingProperty =
-        BindableProperty.Create(nameof(ButtonPadding), typeof(Thickness), typeof(DualToneButton), new Thickness(15), BindingMode.TwoWay);
+        BindableProperty.Create(nameof(ButtonPadding), typeof(Thickness), typeof(DualToneButton), new Thickness(15), BindingMode.TwoWay, propertyChanged: OnLayoutChanged);
 
     public static readonly BindableProperty FontSizeProperty =
         BindableProperty.Create(nameof(FontSize), typeof(double), typeof(DualToneButton), 16.0, BindingMode.TwoWay);
@@ -78,15 +78,20 @@ public partial class DualToneButton : ContentView
     public DualToneButton()
     {
         InitializeComponent();
-        // Runs once, after InitializeComponent has created the named children it writes to. Later
-        // changes to ButtonHeightRequest, FontSize or ButtonPadding do not call it again; FontSize
-        // still updates the label through its XAML binding.
+        // Runs after InitializeComponent has created the named children it writes to, and again
+        // when ButtonHeightRequest or ButtonPadding change; FontSize still updates the label
+        // through its XAML binding.
         UpdateLayout();
     }
 
     private async void OnDualToneButtonClicked(object sender, EventArgs e)
     {
         Clicked?.Invoke(this, EventArgs.Empty);
+    }
+
+    static void OnLayoutChanged(BindableObject bindable, object oldValue, object newValue)
+    {
+        ((DualToneButton)bindable).UpdateLayout();
     }
 
     static void OnTextChanged(BindableObject bindable, object oldValue, object newValue)

@@ -29,11 +29,11 @@ public class ExpandableWebview : ContentView
             propertyChanged: OnPreviewHeightChanged);
 
     /// <summary>
-    /// There is no change callback, so the button shows whatever this value is when
-    /// InitializeControl runs, which is the default "Read More".
+    /// The button shows the default "Read More" until a value is set.
     /// </summary>
     public static readonly BindableProperty ReadMoreTextProperty =
-        BindableProperty.Create(nameof(ReadMoreText), typeof(string), typeof(ExpandableWebview), "Read More");
+        BindableProperty.Create(nameof(ReadMoreText), typeof(string), typeof(ExpandableWebview), "Read More",
+            propertyChanged: OnReadMoreTextChanged);
 
     public static readonly BindableProperty ShowReadMoreButtonProperty =
         BindableProperty.Create(nameof(ShowReadMoreButton), typeof(bool), typeof(ExpandableWebview), true,
@@ -213,6 +213,14 @@ public class ExpandableWebview : ContentView
         }
     }
 
+    private static void OnReadMoreTextChanged(BindableObject bindable, object oldValue, object newValue)
+    {
+        if (bindable is ExpandableWebview control)
+        {
+            control._readMoreButton.Text = control.ReadMoreText;
+        }
+    }
+
     private static void OnShowReadMoreButtonChanged(BindableObject bindable, object oldValue, object newValue)
     {
         if (bindable is ExpandableWebview control)
@@ -289,7 +297,7 @@ public class ExpandableWebview : ContentView
 
         // ShowPopupAsync completes only when the popup closes, so this handler stays suspended for
         // as long as the popup is open.
-        await Application.Current?.MainPage?.ShowPopupAsync(popup);
+        await ((Task?)Application.Current?.MainPage?.ShowPopupAsync(popup) ?? Task.CompletedTask);
     }
     
     /// <summary>

@@ -7,7 +7,7 @@ namespace LantaVia.CustomViews;
 public partial class ViewContentButton : ContentView
 {
     public static readonly BindableProperty ParamertersProperty =
-        BindableProperty.Create(nameof(Paramerters), typeof(object), typeof(ViewContentButton), Microsoft.Maui.Graphics.Colors.LightGray, BindingMode.OneWay, null, OnObjectChanged);
+        BindableProperty.Create(nameof(Paramerters), typeof(object), typeof(ViewContentButton), null, BindingMode.OneWay, null, OnObjectChanged);
 
     public object Paramerters
     {

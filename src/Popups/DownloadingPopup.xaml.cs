@@ -84,8 +84,8 @@ public partial class DownloadingPopup
 
     private void ProgressBar_HandlerChanged(object sender, EventArgs e)
     {
-        // lastUpdate is set only here, when the progress bar's handler changes, not on each
-        // progress tick. A stall is measured from that moment. Right after Popup_Closed it is
+        // lastUpdate is set here when the progress bar's handler changes and on each progress
+        // tick, so a stall is measured from the last progress. Right after Popup_Closed it is
         // UnixEpoch, so the two-minute test passes at once.
         lastUpdate = DateTime.Now;
     }

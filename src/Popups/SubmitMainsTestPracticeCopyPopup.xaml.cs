@@ -69,6 +69,7 @@ public partial class SubmitMainsTestPracticeCopyPopup : Popup
         catch (Exception e)
         {
             Console.WriteLine(e.ToString());
+            await Shell.Current.DisplayAlert("Error", e.Message, "OK");
         }
     }
 
@@ -140,12 +141,11 @@ public partial class SubmitMainsTestPracticeCopyPopup : Popup
                 // Only a non-empty check precedes this, so non-numeric or out-of-range text throws
                 // here and lands in the catch, which shows the exception message.
                 int NumberOfQuestionsInThisAttemptValue = int.Parse(NumberOfQuestionsInThisAttempt.Text);
-                // The entered count is compared with the remaining submissions per day, not the
-                // remaining questions; if PracticeModel or that value is null the comparison is
-                // false and submission proceeds.
-                if (NumberOfQuestionsInThisAttemptValue > viewModel.PracticeModel?.Mains_practice_remaining_submission_per_day)
+                // The entered count is compared with the remaining questions; if PracticeModel or
+                // that value is null the comparison is false and submission proceeds.
+                if (NumberOfQuestionsInThisAttemptValue > viewModel.PracticeModel?.Mains_practice_remaining_no_of_question)
                 {
-                    await Shell.Current.DisplayAlert("Warning", $"You are trying to attempt {NumberOfQuestionsInThisAttemptValue} questions, but only {viewModel.PracticeModel?.Mains_practice_remaining_submission_per_day} attempts are remaining. Please adjust your selection accordingly.", "OK");
+                    await Shell.Current.DisplayAlert("Warning", $"You are trying to attempt {NumberOfQuestionsInThisAttemptValue} questions, but only {viewModel.PracticeModel?.Mains_practice_remaining_no_of_question} questions are remaining. Please adjust your selection accordingly.", "OK");
                     return;
                 }
                 Resource<GenericSuccessResponse>? submissionResponse = await viewModel.SubmitMainsTestPracticeCopy(NumberOfQuestionsInThisAttemptValue);

@@ -59,11 +59,14 @@ internal static class Practice
                 return Fail("Enter the number of questions answered");
             lock (practice)
             {
-                var remaining = practice["remaining_submission_per_day"]!.GetValue<int>();
+                var remaining = practice["remaining_no_of_question"]!.GetValue<int>();
+                var submissions = practice["remaining_submission_per_day"]!.GetValue<int>();
                 if (questions > remaining)
-                    return Fail($"Only {remaining} attempts are left today");
-                practice["remaining_submission_per_day"] = remaining - questions;
-                practice["remaining_no_of_question"] = practice["remaining_no_of_question"]!.GetValue<int>() - questions;
+                    return Fail($"Only {remaining} questions are left");
+                if (submissions < 1)
+                    return Fail("No submissions are left today");
+                practice["remaining_submission_per_day"] = submissions - 1;
+                practice["remaining_no_of_question"] = remaining - questions;
                 practice["submission_list"]!.AsArray().Insert(0, new JsonObject
                 {
                     ["status"] = "SUBMITTED",

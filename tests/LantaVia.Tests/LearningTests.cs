@@ -87,11 +87,12 @@ public class LearningTests(AppFixture app)
         await Host.WaitFor(() => course.MainsPracticeFileUploadStatus == "Success", what: "the second upload");
 
         await Host.InvokeAsync(() => popup.FindByName<Picker>("picker").SelectedIndex = 2);
-        await Host.InvokeAsync(() => popup.FindByName<Entry>("NumberOfQuestionsInThisAttempt").Text = "5");
+        await Host.InvokeAsync(() => popup.FindByName<Entry>("NumberOfQuestionsInThisAttempt").Text = "25");
         await Press("Submit");
-        await Ui.WaitForLine("alert: Warning: You are trying to attempt 5 questions, but only 3 attempts are remaining.", start);
+        await Ui.WaitForLine("alert: Warning: You are trying to attempt 25 questions, but only 20 questions are remaining.", start);
 
-        await Host.InvokeAsync(() => popup.FindByName<Entry>("NumberOfQuestionsInThisAttempt").Text = "2");
+        // More questions than the day's three submissions, within the twenty left.
+        await Host.InvokeAsync(() => popup.FindByName<Entry>("NumberOfQuestionsInThisAttempt").Text = "5");
         await Press("Submit");
         await Ui.WaitForLine("alert: Warning: Mains practice copy submitted successfully", start);
         await Host.WaitFor(() => course.PracticeModel.Course.Submission_list.Count == 2, what: "the new submission");

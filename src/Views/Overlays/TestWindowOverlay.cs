@@ -115,11 +115,10 @@ namespace LantaVia.Views.Overlays
 
             public void createElements(ICanvas canvas, RectF frame)
             {
-                // On a 400 by 800 frame this gives X = 125 and Y = 250, so the 420-wide rect runs
-                // to x = 545 and past the right edge.
+                // Centred across the frame: on a 400 by 800 frame this gives X = -10 and Y = 250.
                 _progressBarBackground = new Rect()
                 {
-                    X = ((frame.Width / 2) - 75), 
+                    X = ((frame.Width / 2) - 210), 
                     Y = frame.Height / 2 -150, 
                     Height = 60, 
                     Width = 420
