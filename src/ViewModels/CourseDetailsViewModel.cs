@@ -145,7 +145,7 @@ public partial class CourseDetailsViewModel : ObservableObject, IErrorLogReporte
         get {
             var requestStatus = CourseItemExtensionStatus?.Expiry_extend_request_detail?.Expiry_extend_request?.Status ?? "None";
             return requestStatus is not ("REQUESTED" or "APPROVED")
-                && !(CourseItemExtensionStatus?.Expiry_extend_request_detail.Has_expiry_extend_request_exhausted ?? false);
+                && !(CourseItemExtensionStatus?.Expiry_extend_request_detail?.Has_expiry_extend_request_exhausted ?? false);
         }
     }
 
@@ -173,7 +173,7 @@ public partial class CourseDetailsViewModel : ObservableObject, IErrorLogReporte
         this.chunkFileDownloader = chunkFileDownloader;
         this.singleDownloader = singleDownloader;
         this.multiDownloader = multiDownloader;
-        setupDatabase(factory);
+        databaseReady = setupDatabase(factory);
     }
 
     #endregion
@@ -192,7 +192,10 @@ public partial class CourseDetailsViewModel : ObservableObject, IErrorLogReporte
     private ISingleFileDownloader singleDownloader;
     private IMultiFileDownloader multiDownloader;
 
-    public async void setupDatabase(DatabaseFactory factory)
+    // Course details wait for it, so db is set before the list is processed.
+    private readonly Task databaseReady;
+
+    public async Task setupDatabase(DatabaseFactory factory)
     {
         var dbInstance = await factory.GetDatabaseInstance(null, null);
         db = dbInstance;
@@ -205,6 +208,7 @@ public partial class CourseDetailsViewModel : ObservableObject, IErrorLogReporte
         try
         {
             IsPageLoading = true;
+            await databaseReady;
             var response = await service.GetCoursesDetails(PathToCallForDetails);
             if (response.Status == Status.Success && response.Data != null)
             {
@@ -461,6 +465,7 @@ public partial class CourseDetailsViewModel : ObservableObject, IErrorLogReporte
             });
 
             downloader.DownloadFailed -= VideoDownloadFailed;
+            downloader.DownloadProgressChanged -= ProgressChanged;
             WeakReferenceMessenger.Default.Send(new DownloadCompleteMessage() { message = "cancelled" });
         }
         catch (Exception ex)
@@ -998,7 +1003,8 @@ public partial class CourseDetailsViewModel : ObservableObject, IErrorLogReporte
             }
             else
             {
-                CourseDetailsList[i].Is_download_paused = !isDownloadPaused;
+                // Only one item downloads at a time, so no other item is paused.
+                CourseDetailsList[i].Is_download_paused = false;
 
             }
         }

@@ -144,9 +144,10 @@ public partial class CourseViewModel : ObservableObject, IAnomalyReporter
                 
                 OnPropertyChanged(nameof(LiveClassOriginalList));
             }
-            else if (res.Status == Status.Error) 
+            else
             {
-                // Masked messages show no alert, but the page status still becomes Error.
+                // Masked messages show no alert, but the page status still becomes Error, as it
+                // does for a success without data.
                 if (!res.Message.ShouldMaskError())
                 {
                     await Shell.Current.DisplayAlert("Error", res.Message, "OK");
@@ -154,8 +155,10 @@ public partial class CourseViewModel : ObservableObject, IAnomalyReporter
                 PageLoadingStatus = Status.Error.ToString();
             }
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            PageLoadingStatus = Status.Error.ToString();
+            await Shell.Current.DisplayAlert("Error", e.Message, "OK");
         }
     }   
     

@@ -276,15 +276,10 @@ public partial class DeviceRegistrationViewModel : ObservableObject
             return;
         }
 
-        if (popup != null)
-        {
-            popup.Close();
-        }
-        else
-        {
-            popup = new();
-            Shell.Current.ShowPopup(popup);
-        }
+        // A popup left from an earlier call is closed, and a fresh one shows this request.
+        popup?.Close();
+        popup = new();
+        Shell.Current.ShowPopup(popup);
 
         UnRegisterDevice deviceToUnRegister = new()
         {
@@ -312,6 +307,7 @@ public partial class DeviceRegistrationViewModel : ObservableObject
         }
         catch (Exception e)
         {
+            popup.Close();
             if (e.Message.Contains("///DeviceRegistration"))
             {
                 await Shell.Current.GoToAsync("///DeviceRegistration", false);
@@ -334,15 +330,10 @@ public partial class DeviceRegistrationViewModel : ObservableObject
         var model = new SwitchDeviceModel { Device_id = ActiveDevices.First().Device_id };
 
 
-        if (popup != null)
-        {
-            popup.Close();
-        }
-        else
-        {
-            popup = new();
-            Shell.Current.ShowPopup(popup);
-        }
+        // A popup left from an earlier call is closed, and a fresh one shows this request.
+        popup?.Close();
+        popup = new();
+        Shell.Current.ShowPopup(popup);
 
         try
         {
@@ -360,8 +351,10 @@ public partial class DeviceRegistrationViewModel : ObservableObject
                     await Shell.Current.DisplayAlert("Warning", respoonse.Message, "Ok");
             }
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            popup.Close();
+            await Shell.Current.DisplayAlert("Warning", e.Message, "Ok");
         }
 
     }

@@ -162,6 +162,7 @@ public partial class EditPersonalInfoViewModel : ObservableObject
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                await Shell.Current.DisplayAlert("Error", ex.Message, "OK");
             }
 
         }

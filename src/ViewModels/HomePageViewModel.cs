@@ -34,19 +34,19 @@ public partial class HomePageViewModel : ObservableObject
     private readonly LoginAndAuthService authService;
 
     private IDataAccessLayer db;
+    private readonly Task databaseReady;
 
     public HomePageViewModel(HomePageApiService homePageService, LoginAndAuthService authService, ISmallDataStorage storage, DatabaseFactory factory)
     {
         this.homePageService = homePageService;
         this.authService = authService;
 
-        // Fire-and-forget: db stays null until GetDatabaseInstance completes, so calling
-        // GetUserInfo too soon throws.
-        setupDatabase(factory);
+        // db stays null until GetDatabaseInstance completes; GetUserInfo waits for it.
+        databaseReady = setupDatabase(factory);
     }
 
 
-    public async void setupDatabase(DatabaseFactory factory)
+    public async Task setupDatabase(DatabaseFactory factory)
     {
         var dbInstance = await factory.GetDatabaseInstance();
         db = dbInstance;
@@ -58,8 +58,7 @@ public partial class HomePageViewModel : ObservableObject
         IsPageLoading = true;
         var response = await homePageService.GetDashboardData();
 
-        // IsPageLoading is reset only on success or on an unmasked error; a masked error or any
-        // other status leaves it true.
+        // IsPageLoading is reset whatever the answer; an error alert shows first when unmasked.
         if (response.Status == Status.Success && response.Data != null)
         {
             DashboardDataModel = response.Data;
@@ -113,6 +112,7 @@ public partial class HomePageViewModel : ObservableObject
             }
 
         }
+        IsPageLoading = false;
     }
 
     /// <summary>
@@ -125,6 +125,7 @@ public partial class HomePageViewModel : ObservableObject
         var userInfo = data.Data;
         if (userInfo != null && data.Status == Status.Success)
         {
+            await databaseReady;
             await db.SavePersonalInfoAsync(userInfo);
 
         }

@@ -45,8 +45,6 @@ namespace LantaVia.ViewModels
                 // changed as well.
                 OnPropertyChanged("UnreadNotifications");
                 OnPropertyChanged("ReadNotifications");
-                // IsPageLoading is cleared only on success, or on an error whose message is shown;
-                // a masked error or any other status leaves it true.
                 IsPageLoading = false;
             }
             else if(response.Status == Status.Error)
@@ -57,6 +55,8 @@ namespace LantaVia.ViewModels
                     IsPageLoading = false;
                 }
             }
+            // Cleared whatever the answer, a masked error or any other status included.
+            IsPageLoading = false;
         }
 
         /// <summary>

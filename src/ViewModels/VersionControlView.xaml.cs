@@ -102,7 +102,8 @@ public partial class VersionControlViewModel : ObservableObject
     [RelayCommand]
     public async Task GetNewUpdate()
     {
-        // A null link is passed on as an empty string.
-        await Browser.Default.OpenAsync(DeviceErrors.Lorverix_windows_build_download_link ?? "", BrowserLaunchMode.SystemPreferred);
+        // Without data or a link there is nothing to open.
+        if (string.IsNullOrEmpty(DeviceErrors?.Lorverix_windows_build_download_link)) return;
+        await Browser.Default.OpenAsync(DeviceErrors.Lorverix_windows_build_download_link, BrowserLaunchMode.SystemPreferred);
     }
 }
