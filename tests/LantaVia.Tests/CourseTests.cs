@@ -32,6 +32,14 @@ public class CourseTests(AppFixture app)
             .First(i => i.BindingContext is CoursesModel { Title: "Foundation Course" } && i.GestureRecognizers.Count > 0));
         await WaitForCourse("Foundation Course", 5);
         Assert.Equal("//Course/CourseDetails", await Ui.Location());
+
+        // Back from a course opened over it, the page shows its items again.
+        var page = await Host.InvokeAsync(() => Shell.Current.CurrentPage);
+        await Ui.GoTo("CourseDetails", new Dictionary<string, object> { ["ItemId"] = "c3" });
+        await WaitForCourse("Current Affairs", 1);
+        await Ui.GoTo("..");
+        await Host.WaitFor(() => Shell.Current.CurrentPage == page, what: "the first course again");
+        Assert.Contains("Introduction", await Host.InvokeAsync(Ui.VisibleTexts));
     }
 
     [Fact]

@@ -60,6 +60,9 @@ public partial class Chat : ContentPage
             }
         }
         catch (Exception)
-        { }
+        {
+            webview.IsVisible = false;
+            notingToLoad.IsVisible = true;
+        }
     }
 }

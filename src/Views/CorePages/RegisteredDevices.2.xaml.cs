@@ -123,6 +123,8 @@ public partial class RegisteredDevices : ContentPage
             TextColor = Colors.White
         };
         nameLabel.SetBinding (Label.TextProperty, new Binding ("Device_name"));
+        // Dark on the white card of a device that is not registered.
+        nameLabel.Triggers.Add (Trigger (typeof (Label), "Is_registered", false, Label.TextColorProperty, Resource ("NavyLightBlue")));
         stack.Children.Add (nameLabel);
 
         var registeredButton = new Button

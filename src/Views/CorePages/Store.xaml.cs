@@ -68,6 +68,8 @@ public partial class Store : ContentPage
         }
         catch (Exception)
         {
+            webview.IsVisible = false;
+            notingToLoad.IsVisible = true;
         }
     }
 }

@@ -100,7 +100,7 @@ public partial class CourseDetails : ContentPage{
         // Attempt to cast the parameter to CourseFolderItem
         if (((TappedEventArgs)e).Parameter is not CourseFolderItem item) return;
 
-        // Exceptions from the expiry request are swallowed, so a failure simply shows no popup.
+        // A failed expiry request shows no popup, only its message.
         try{
             // get coourse expiry date
             var response = await viewModel.GetCourseExpiry(item.Id);
@@ -115,7 +115,8 @@ public partial class CourseDetails : ContentPage{
                 this.ShowPopup(requestVideoAccessPopup);
             }
          
-        }catch(Exception){
+        }catch(Exception ex){
+            await Shell.Current.DisplayAlert("Warning", ex.Message, "OK");
         }
     }
 

@@ -70,8 +70,8 @@ public partial class CourseDetails : ContentPage
                         courseId: courseIdOfExtractingItem,
                         wmData: wmData);
 
-                    // Closes the popup only after watermarking completes; if processing throws,
-                    // this line is skipped.
+                    // Closes the popup once watermarking completes; the catch below closes it when
+                    // processing throws.
                     extractingPopup?.Close();
 
                     // A missing personal info or flag counts as no print permission, so the file
@@ -100,6 +100,7 @@ public partial class CourseDetails : ContentPage
             }
             catch (Exception exc)
             {
+                extractingPopup?.Close();
                 await viewModel.sendErrorEvents(error: "error on OpenPdf:CourseDetails.xaml.cs",
                     data: exc?.StackTrace?.ToString() ?? "No stack trace generated",
                     description: exc.Message);

@@ -111,13 +111,17 @@ namespace LantaVia.Views.CorePages.CourseDetails
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            // Restores what OnDisappearing detached when the page shows again.
+            BindingContext = viewModel;
+            connectivity.ConnectivityChanged -= NetworkConnectivityChanged;
+            connectivity.ConnectivityChanged += NetworkConnectivityChanged;
             Loaded += CourseDetails_Loaded;
             viewModel.PropertyChanged += ViewModel_PropertyChanged;
         }
 
         /// <summary>
-        /// The connectivity handler is attached in the constructor but detached here, so once the
-        /// page has disappeared, connectivity alerts stop until a new instance is built.
+        /// The connectivity handler and the binding context are detached here and attached again
+        /// when the page appears.
         /// </summary>
         protected override void OnDisappearing()
         {
@@ -301,7 +305,7 @@ namespace LantaVia.Views.CorePages.CourseDetails
                     if (viewModel.CourseDetailsList.Count > 0)
                     {
                         var courseId = viewModel.CourseDetailsList.First().Course_id;
-                        viewModel.ComputeTotalCourseSize(courseId, phoneNumber ?? "");
+                        viewModel.ComputeTotalCourseSize(courseId, phoneNumber ?? "default");
                     }
                 }
                 catch (Exception ex)

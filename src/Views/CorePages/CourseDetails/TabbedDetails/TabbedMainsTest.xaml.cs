@@ -47,8 +47,8 @@ public partial class TabbedMainsTest : ContentView
 
     private async Task FetchExternalAtAsync(MainTestViewModel viewModel, IUserInfoContainer infoContainer, CourseDetailsViewModel vm)
     {
-        // Any exception, including one from a failed token call, is swallowed, and both views then
-        // stay in their initial state: the webview visible and the message hidden.
+        // Any exception, including one from a failed token call, shows the message in place of
+        // the webview, as a refused token does.
         try
         {
             var externalTokenFetchStatus = await viewModel.FetchExternalToken(vm.CourseDetail.Id);
@@ -67,6 +67,8 @@ public partial class TabbedMainsTest : ContentView
         }
         catch (Exception)
         {
+            webview.IsVisible = false;
+            notingToLoad.IsVisible = true;
         }
 
     }

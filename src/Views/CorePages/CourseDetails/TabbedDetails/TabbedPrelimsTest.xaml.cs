@@ -54,7 +54,8 @@ public partial class TabbedPrelimsTest : ContentView
         }
         catch (Exception)
         {
-            
+            webview.IsVisible = false;
+            notingToLoad.IsVisible = true;
         }
     }
 }
