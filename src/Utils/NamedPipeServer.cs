@@ -23,11 +23,11 @@ namespace LantaVia.Utils
         {
             this.pipeName = pipeName;
             this.cts = new CancellationTokenSource();
+            running.AddOrUpdate(pipeName, this, (_, earlier) => { earlier.StopServer(); return this; });
         }
 
         public async Task StartServerAsync(string arguments)
         {
-            running.AddOrUpdate(pipeName, this, (_, earlier) => { earlier.StopServer(); return this; });
             try
             {
                 // A fresh pipe instance is made per client; after one client is served, the loop
