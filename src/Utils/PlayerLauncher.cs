@@ -188,8 +188,8 @@ public class PlayerLauncher
             // the separator would shift every later field.
             var argument = ($"{finalPath}{"|#|#|"}{videoId}{"|#|#|"}{token}{"|#|#|"}{courseId}{"|#|#|"}{userName}{"|#|#|"}{fileId}{"|#|#|"}{deviceId}");
             
-        // Each launch replaces the pipe server, so it carries this launch's argument.
-        pipeServer?.StopServer();
+        // Each launch makes a new pipe server, which stops the earlier one of the same name, so
+        // the player gets this launch's argument.
         pipeServer = new NamedPipeServer("VideoPlayerStream");
         // The server starts before the player process, so the player can connect as soon as
         // it runs.
